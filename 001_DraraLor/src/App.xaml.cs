@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using DraraLorLib;
+using NorroDex;
 
 
 namespace DraraLor
@@ -24,15 +24,15 @@ namespace DraraLor
 
             // Keys are ignored; only positions count. "x?a=HOST:8080&b=42" gives IPAddress "HOST",
             // PortNo 8080 and RecordID 42.
-            string[] urlParts = e.Args[0].Split('?');
-
-            string[] kvps = urlParts[1].Split('&');
-            string[] hostPort = kvps[0].Split(':');
-            string[] pv0 = hostPort[0].Split('=');
-            string[] pv1 = kvps[1].Split('=');
-            Environment iEnv = Environment.GetInstance();
             try
             {
+                string[] urlParts = e.Args[0].Split('?');
+
+                string[] kvps = urlParts[1].Split('&');
+                string[] hostPort = kvps[0].Split(':');
+                string[] pv0 = hostPort[0].Split('=');
+                string[] pv1 = kvps[1].Split('=');
+                Environment iEnv = Environment.GetInstance();
                 iEnv.IPAddress = pv0[1];
                 iEnv.PortNo = int.Parse(hostPort[1]);
                 iEnv.RecordID = int.Parse(pv1[1]);

@@ -3,10 +3,11 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
-using DraraLorLib;
 
 namespace DraraLor
 {
+    using NorroDex;
+
     /// <summary>
     /// プレーヤー用MediaPlayer（LorrazoMediaElementを提供）
     /// </summary>

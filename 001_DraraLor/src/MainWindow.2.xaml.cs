@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.ComponentModel;
-using DraraLorLib;
+using NorroDex;
 
 namespace DraraLor
 {

@@ -5,7 +5,7 @@ using System.Windows.Media.Animation;
 using System.Runtime.Serialization;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
-using DraraLorLib;
+using NorroDex;
 
 namespace DraraLor
 {
