@@ -414,7 +414,7 @@ namespace DeviceStub
 					return new { Event = new[] { new { onAir.Type, onAir.ServiceID, onAir.EventID, onAir.Title, onAir.Detail } } };
 				case "change_channel":
 					tuner = this.TunerAt(q);
-					channel = Int("service_id") == -1
+					channel = q["service_id"] == null || Int("service_id") == -1
 						? this.state.Channels.FirstOrDefault(c => c.Type == Int("type") && c.RemokonNo == Int("channel_no"))
 						: this.state.Channels.FirstOrDefault(c => c.Type == Int("type") && c.ServiceID == Int("service_id"));
 					if (tuner == null || channel == null)
