@@ -1,5 +1,9 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace TelviRa {
 	/// <summary>
@@ -72,6 +76,41 @@ namespace TelviRa {
 		public DeviceSearchDialogModel() {
 		}
 		#endregion
+
+		#region 検索
+		/// <summary>
+		/// デバイスを検索します: "SEARCH" goes from clientPortNo to address:serverPortNo, and each
+		/// device answers "NAME&lt;TAB&gt;HTTPPORT&lt;TAB&gt;MAC" from its own address until wait ends.
+		/// </summary>
+		public async Task Search(string address, int serverPortNo, int clientPortNo, int wait) {
+			this.Devices.Clear();
+			using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, clientPortNo))) {
+				udp.EnableBroadcast = true;
+				byte[] request = Encoding.UTF8.GetBytes("SEARCH");
+				await udp.SendAsync(request, request.Length, new IPEndPoint(IPAddress.Parse(address), serverPortNo));
+
+				Task timeout = Task.Delay(wait);
+				while (true) {
+					Task<UdpReceiveResult> receive = udp.ReceiveAsync();
+					if (await Task.WhenAny(receive, timeout) != receive) {
+						break;
+					}
+					string[] answer = Encoding.UTF8.GetString(receive.Result.Buffer).Trim().Split('\t');
+					int portNo;
+					if (answer.Length < 3 || !int.TryParse(answer[1], out portNo)) {
+						continue;
+					}
+					this.Devices.Add(new DeviceModel {
+						DeviceName = answer[0],
+						IpAddress = receive.Result.RemoteEndPoint.Address.ToString(),
+						PortNo = portNo,
+						MacAddress = answer[2]
+					});
+				}
+			}
+		}
+		#endregion
+
 		#region 通知
 
 		/// <summary>

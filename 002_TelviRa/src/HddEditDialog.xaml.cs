@@ -170,6 +170,12 @@ namespace TelviRa
                 [MarshalAs(UnmanagedType.Interface)] out IShellItemArray ppsai);
         }
 
+        // IFileOpenDialog の実装クラス (シェルのファイル選択ダイアログ)
+        [ComImport, Guid("DC1C5A9C-E88A-4DDE-A5A1-60F82A20AEF7")]
+        class FileOpenDialog
+        {
+        }
+
         //----------------------------------------------------------------------
         // 表示名の取得に使用
         // http://msdn.microsoft.com/en-us/library/dd378457(VS.85).aspx
@@ -220,34 +226,52 @@ namespace TelviRa
         // 参照
         private void RefButton_Click(object sender, RoutedEventArgs e)
         {
+            string fullPath = PickFolder(this);
+            if (fullPath == null)
+            {
+                return;
+            }
+
+            HddEditDialogModel model = this.GetViewModel();
+            model.Path = fullPath;
+        }
+
+        // フォルダ選択 (キャンセルなら null)
+        internal static string PickFolder(Window owner)
+        {
             IFileOpenDialog dlg = new FileOpenDialog() as IFileOpenDialog;
             // パスを指定させない + フォルダ選択のみ
             dlg.SetOptions(FOS.FORCEFILESYSTEM | FOS.PICKFOLDERS);
-            if (dlg.Show(new WindowInteropHelper(this).Handle) != 0)
+            if (dlg.Show(new WindowInteropHelper(owner).Handle) != 0)
             {
-                return;
+                return null;
             }
 
             IShellItem result;
             dlg.GetResult(out result);
             string fullPath;
             result.GetDisplayName(SIGDN.FILESYSPATH, out fullPath);
-
-            HddEditDialogModel model = this.GetViewModel();
-            model.Path = fullPath;
+            return fullPath;
         }
 
         // OK
         private void EditButton_Click(object sender, RoutedEventArgs e)
         {
-            HddEditDialogModel model = this.GetViewModel();
+            if (CheckInput(this.GetViewModel()))
+            {
+                this.DialogResult = true;
+            }
+        }
 
+        // 入力チェック (名前と保存フォルダ)
+        internal static bool CheckInput(HddEditDialogModel model)
+        {
             // Trimming is only for the check. The untrimmed text stays in HddId and is what the
             // list dialog sends to the service.
             string hddId = model.HddId.Trim();
             if(string.IsNullOrEmpty(hddId)) {
                 MessageBox.Show("名前が入力されてません。", "確認", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
 
             // The path box is read-only in this window, so this check only passes on whatever the
@@ -255,12 +279,12 @@ namespace TelviRa
             string path = model.Path.Trim();
             if(string.IsNullOrEmpty(path)) {
                 MessageBox.Show("保存フォルダ名が入力されてません。", "確認", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
 
             // Setting DialogResult closes the window and makes ShowDialog return true. The early
             // returns above leave it open so the user can correct the field.
-            this.DialogResult = true;
+            return true;
         }
 
         // キャンセル

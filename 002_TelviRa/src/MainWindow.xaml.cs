@@ -240,6 +240,11 @@ namespace TelviRa
 			// Asks the user to pick or find the device; both port numbers are passed through to
 			// the connect dialog.
 			ConnectDevice("", 12345, 17165);
+
+            // Started with an argument (the autostart): everything runs, the window stays hidden.
+            if (min_start == true) {
+                this.Hide();
+            }
         }
 
         /// <summary>
@@ -659,6 +664,8 @@ namespace TelviRa
                 UpdateTunerStatus();
                 
                 if (string.IsNullOrEmpty(mw.IpAddress) == false) {
+
+                    this.TitleText.Text = device_connect_dialog.DeviceName;
 
                     dispatcherTimer.Start();
                     hideTimer.Start();

@@ -1,0 +1,9 @@
+namespace TelviRa
+{
+    /// <summary>
+    /// Model of the new-folder dialog: the same fields as the edit dialog.
+    /// </summary>
+    public class HddNewDialogModel : HddEditDialogModel
+    {
+    }
+}
