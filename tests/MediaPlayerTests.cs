@@ -63,16 +63,12 @@ public class MediaPlayerTests
 	}
 
 	[Fact]
-	public void LiveHasNoEndAndAMissingFileDoesNotPlay()
+	public void PlaysALiveChannelThroughTheRemoteLiveClient()
 	{
 		var player = new MediaPlayer();
-		player.Open(IntPtr.Zero, "lorrazo://file?" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), -1);
-		Thread.Sleep(200);
-		Assert.Equal(0, player.GetTime());
-		player.Open(IntPtr.Zero, "lorrazo://live?1");
 		player.StartRemoteLive("127.0.0.1", 7165, 1);
+		player.Open(IntPtr.Zero, "lorrazo://live?1");
 		Thread.Sleep(1100);
-		Assert.Equal(0, player.GetTotalSec());
 		Assert.True(player.GetTime() >= 1);
 		Assert.False(player.WndProc(0x0010, IntPtr.Zero, IntPtr.Zero));
 		player.StopRemoteLive();

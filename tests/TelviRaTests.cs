@@ -29,6 +29,7 @@ public class TelviRaTests
 		{
 			LorrazoHttpIF http = Client(device);
 			Assert.Equal(2, http.GetDeviceStatus(0).Result);
+			Assert.True(http.StartLocalLive(0, -1, -1).Result < 0);
 			http.SetMaintenanceMode(1);
 
 			// as ChannelScanView polls it: the list grows at its end until Result is 0
@@ -90,9 +91,10 @@ public class TelviRaTests
 		using (var device = new TestDevice())
 		{
 			LorrazoHttpIF http = Client(device);
-			// no channel known yet (-1): nothing to watch
-			Assert.True(http.StartLocalLive(1, -1, -1).Result < 0);
-			Assert.Equal(0, http.StartLocalLive(1, 1, 1032).Result);
+			// no channel known to the menu yet (-1): the device's first shown channel
+			Assert.Equal(0, http.StartLocalLive(1, -1, -1).Result);
+			Assert.Equal("TV1", http.GetDeviceStatus(0).Tuner[1].ServiceName);
+			Assert.True(http.StartLocalLive(1, 1, 999).Result < 0);
 			http.StopLocalLive(1);
 			http.StartRemoteLive(2, 1, 1024);
 			Assert.Equal(new[] { 0, 0, 1 }, http.GetDeviceStatus(0).Tuner.Select(t => t.DoLive));

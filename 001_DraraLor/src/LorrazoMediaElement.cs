@@ -66,7 +66,7 @@ namespace DraraLor
         }
 
         /// <summary>
-        /// 長さを取得（ミリ秒）
+        /// 長さを取得（秒）
         /// </summary>
         public int GetDuration()
         {
@@ -74,7 +74,7 @@ namespace DraraLor
         }
 
         /// <summary>
-        /// 再生位置を取得（ミリ秒）
+        /// 再生位置を取得（秒）
         /// </summary>
         public int GetTime()
         {

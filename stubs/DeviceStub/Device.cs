@@ -335,8 +335,11 @@ namespace DeviceStub
 					return Result(this.state.Keywords.RemoveAll(k => k.KeywordID == Int("keyword_id")) == 1 ? 0 : -1);
 				case "start_local_live":
 				case "start_remote_live":
+					// A channel of -1 (none known to the menu yet) is the first one shown.
 					tuner = this.TunerAt(q);
-					channel = this.state.Channels.FirstOrDefault(c => c.Type == Int("type") && c.ServiceID == Int("service_id"));
+					channel = Int("service_id") == -1
+						? this.state.Channels.FirstOrDefault(c => c.View != 0)
+						: this.state.Channels.FirstOrDefault(c => c.Type == Int("type") && c.ServiceID == Int("service_id"));
 					if (tuner == null || channel == null)
 					{
 						return Result(-1);
