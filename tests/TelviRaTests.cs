@@ -216,12 +216,12 @@ public class TelviRaTests
 	}
 
 	[Fact]
-	public void SearchFindsTheDeviceAndSelectIsEnabledByASelection()
+	public async System.Threading.Tasks.Task SearchFindsTheDeviceAndSelectIsEnabledByASelection()
 	{
 		using (var device = new TestDevice(TestDevice.Scanned, search: true))
 		{
 			var model = new DeviceSearchDialogModel();
-			model.Search("127.0.0.1", device.SearchPort, TestDevice.FreePort(), 1000).Wait();
+			await model.Search("127.0.0.1", device.SearchPort, TestDevice.FreePort(), 1000);
 			DeviceModel found = model.Devices.Single();
 			Assert.Equal(new object[] { "TEST", "127.0.0.1", device.Port, "00:00:00:00:00:01" },
 				new object[] { found.DeviceName, found.IpAddress, found.PortNo, found.MacAddress });

@@ -282,8 +282,8 @@ namespace TelviRa
                 return false;
             }
 
-            // Setting DialogResult closes the window and makes ShowDialog return true. The early
-            // returns above leave it open so the user can correct the field.
+            // On true the caller sets DialogResult, which closes the window and makes ShowDialog
+            // return true. The early returns above leave it open so the user can correct the field.
             return true;
         }
 
