@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
+using System.Threading.Tasks;
 using TelviRa;
 using Xunit;
 
@@ -216,7 +216,7 @@ public class TelviRaTests
 	}
 
 	[Fact]
-	public async System.Threading.Tasks.Task SearchFindsTheDeviceAndSelectIsEnabledByASelection()
+	public async Task SearchFindsTheDeviceAndSelectIsEnabledByASelection()
 	{
 		using (var device = new TestDevice(TestDevice.Scanned, search: true))
 		{
