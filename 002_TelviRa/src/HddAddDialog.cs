@@ -10,9 +10,7 @@ namespace TelviRa
         {
             this.Title = "既存のHDDを追加";
 
-            HddAddDialogModel model = new HddAddDialogModel();
-            model.SelectedAutoDelete = model.AutoDeletes[0];
-            LayoutRoot.DataContext = model;
+            LayoutRoot.DataContext = new HddAddDialogModel();
         }
 
         /// View Model を取得

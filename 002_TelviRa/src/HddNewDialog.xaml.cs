@@ -10,10 +10,6 @@ namespace TelviRa
         public HddNewDialog()
         {
             InitializeComponent();
-
-            // 自動削除は「しない」から
-            HddNewDialogModel model = GetViewModel();
-            model.SelectedAutoDelete = model.AutoDeletes[0];
         }
 
         /// View Model を取得

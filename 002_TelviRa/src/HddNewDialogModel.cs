@@ -5,5 +5,10 @@ namespace TelviRa
     /// </summary>
     public class HddNewDialogModel : HddEditDialogModel
     {
+        public HddNewDialogModel()
+        {
+            // 自動削除は「しない」から
+            SelectedAutoDelete = AutoDeletes[0];
+        }
     }
 }
