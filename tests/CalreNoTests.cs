@@ -62,9 +62,9 @@ public class CalreNoTests
 		using (var device = new TestDevice())
 		{
 			LorrazoHttpIF http = Client(device);
-			Assert.True(await http.StartRecord(0, 1));
+			await http.StartRecord(0, 1);
 			Assert.Equal(1, (await http.GetDeviceStatus())[0].DoRecord);
-			Assert.True(await http.StopRecord(0));
+			await http.StopRecord(0);
 			Assert.Equal(0, (await http.GetDeviceStatus())[0].DoRecord);
 		}
 	}

@@ -2,10 +2,12 @@
  * Stand-in for NorroDex's native player (libManaged.dll and MediaFoundationInterop.dll on
  * Windows: Media Foundation playback, the Direct3D 9 presenter, output protection and the
  * remote-live socket). None of that can run here. This library keeps each player's state (url,
- * start position, playing or paused, rate, volume, mute, the remote-live target), moves the
- * position with a clock while playing and answers from that state. It has no decoder and no
+ * start position, playing or paused, rate, volume, mute), moves the position with a clock while
+ * playing and answers from that state; its remote-live client opens a TCP connection to the
+ * device and closes it on stop, but reads no stream. It has no decoder and no
  * Direct3D device: a local file plays for its size at a nominal 8 Mbit/s, a stream or a live
- * channel has no known length, and the presenter hands on a null surface. Its copy-protection
+ * channel has no known length, and the presenter hands each frame to NorroDex with a numbered
+ * placeholder in place of a surface, a new one per open. Its copy-protection
  * check answers as a display without HDCP does: it always refuses.
  * Mapped for Mono by NorroDex.dll.config.
  */
@@ -17,26 +19,35 @@
 #include <sys/stat.h>
 #include <time.h>
 #include <unistd.h>
+#include <arpa/inet.h>
+#include <sys/socket.h>
 
 #define E_FAIL ((int)0x80004005)
 #define E_POINTER ((int)0x80004003)
 #define WM_APP_PLAYER_EVENT 0x8001
 #define BYTES_PER_SECOND 1000000.0
 
-enum { EVENT_NEW_SURFACE = 0, EVENT_NEW_FRAME = 1, EVENT_END_OF_STREAM = 2 };
+typedef struct Presenter Presenter;
+typedef int (*PresentSurface)(Presenter *wrapper, void *surface);
+typedef void (*EndOfStream)(intptr_t holder);
 
-typedef void (*PresenterCallback)(intptr_t holder, int event, void *surface);
-
-typedef struct {
-	intptr_t holder;
-	PresenterCallback callback;
-} Presenter;
+/* Laid out as Module1.PresenterWrapperPresentSurface reads the x86 wrapper: the player's GCHandle
+ * at offset 4, the last surface presented at offset 12, both 32-bit. */
+struct Presenter {
+	int32_t reserved0;
+	int32_t holder;
+	int32_t reserved8;
+	int32_t surface;
+	PresentSurface present_surface;
+	EndOfStream end_of_stream;
+};
 
 typedef struct {
 	pthread_mutex_t lock;
 	pthread_t thread;
 	int running;
 	Presenter *presenter;
+	int32_t surface;
 	char url[2048];
 	int start;
 	int open;
@@ -51,13 +62,11 @@ typedef struct {
 } Player;
 
 typedef struct {
-	char ip[256];
-	int port;
-	int tuner;
-	int connected;
+	int socket;
 } RemoteLiveClient;
 
 static FILE *log_file;
+static int32_t surfaces;
 
 static double now_seconds(void)
 {
@@ -88,34 +97,42 @@ static void set_position(Player *p, double pos)
 	clock_gettime(CLOCK_MONOTONIC, &p->mark);
 }
 
-static void notify(Player *p, int event)
+static void present(Player *p, int32_t surface)
 {
-	if (p->presenter && p->presenter->callback)
-		p->presenter->callback(p->presenter->holder, event, NULL);
+	if (p->presenter && p->presenter->present_surface)
+		p->presenter->present_surface(p->presenter, (void *)(intptr_t)surface);
+}
+
+static void end_of_stream(Player *p)
+{
+	if (p->presenter && p->presenter->end_of_stream)
+		p->presenter->end_of_stream(p->presenter->holder);
 }
 
 static void *clock_thread(void *arg)
 {
 	Player *p = arg;
 	for (;;) {
-		int event = -1;
+		int32_t surface = 0;
+		int ended = 0;
 		pthread_mutex_lock(&p->lock);
 		if (!p->running) {
 			pthread_mutex_unlock(&p->lock);
 			break;
 		}
 		if (p->playing) {
-			event = EVENT_NEW_FRAME;
+			surface = p->surface;
 			if (p->duration > 0 && position(p) >= p->duration) {
 				set_position(p, p->duration);
 				p->playing = 0;
-				p->ended = 1;
-				event = EVENT_END_OF_STREAM;
+				p->ended = ended = 1;
 			}
 		}
 		pthread_mutex_unlock(&p->lock);
-		if (event >= 0)
-			notify(p, event);
+		if (ended)
+			end_of_stream(p);
+		else if (surface)
+			present(p, surface);
 		usleep(40000);
 	}
 	return NULL;
@@ -144,11 +161,12 @@ void DebugTrace(const char *file, int line, const char *message)
 	fflush(out);
 }
 
-Presenter *EVRCustomPresenterWrapper_Create(intptr_t holder, PresenterCallback callback)
+Presenter *EVRCustomPresenterWrapper_Create(intptr_t holder, PresentSurface present_surface, EndOfStream end_of_stream)
 {
 	Presenter *presenter = calloc(1, sizeof(Presenter));
-	presenter->holder = holder;
-	presenter->callback = callback;
+	presenter->holder = (int32_t)holder;
+	presenter->present_surface = present_surface;
+	presenter->end_of_stream = end_of_stream;
 	return presenter;
 }
 
@@ -186,12 +204,12 @@ int CPlayer_OpenURL(Player *p, const char *url, int lastPos)
 	snprintf(p->url, sizeof(p->url), "%s", url);
 	p->start = lastPos;
 	p->duration = duration;
+	p->surface = __sync_add_and_fetch(&surfaces, 1);
 	p->open = 1;
 	p->ended = 0;
 	p->playing = 1;
 	set_position(p, lastPos < 0 ? 0 : lastPos);
 	pthread_mutex_unlock(&p->lock);
-	notify(p, EVENT_NEW_SURFACE);
 	return 0;
 }
 
@@ -342,27 +360,38 @@ void LorrazoHdcpManager_Release(void *manager)
 
 RemoteLiveClient *LorrazoRemoteLiveClient_Create(void)
 {
-	return calloc(1, sizeof(RemoteLiveClient));
-}
-
-unsigned char LorrazoRemoteLiveClient_Start(RemoteLiveClient *client, const char *ip, int port, int tuner)
-{
-	if (!client || !ip || !*ip || port <= 0 || tuner < 0)
-		return 0;
-	snprintf(client->ip, sizeof(client->ip), "%s", ip);
-	client->port = port;
-	client->tuner = tuner;
-	client->connected = 1;
-	return 1;
+	RemoteLiveClient *client = calloc(1, sizeof(RemoteLiveClient));
+	client->socket = -1;
+	return client;
 }
 
 void LorrazoRemoteLiveClient_Stop(RemoteLiveClient *client)
 {
-	if (client)
-		client->connected = 0;
+	if (client && client->socket >= 0) {
+		close(client->socket);
+		client->socket = -1;
+	}
+}
+
+/* Connects to the device at ip:port for the tuner; true when connected. */
+unsigned char LorrazoRemoteLiveClient_Start(RemoteLiveClient *client, const char *ip, int port, int tuner)
+{
+	struct sockaddr_in address = { 0 };
+	if (!client || !ip || port <= 0 || port > 65535 || tuner < 0)
+		return 0;
+	address.sin_family = AF_INET;
+	address.sin_port = htons(port);
+	if (inet_pton(AF_INET, ip, &address.sin_addr) != 1)
+		return 0;
+	LorrazoRemoteLiveClient_Stop(client);
+	client->socket = socket(AF_INET, SOCK_STREAM, 0);
+	if (client->socket >= 0 && connect(client->socket, (struct sockaddr *)&address, sizeof(address)) != 0)
+		LorrazoRemoteLiveClient_Stop(client);
+	return client->socket >= 0;
 }
 
 void LorrazoRemoteLiveClient_Release(RemoteLiveClient *client)
 {
+	LorrazoRemoteLiveClient_Stop(client);
 	free(client);
 }

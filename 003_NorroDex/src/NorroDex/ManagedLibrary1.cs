@@ -131,7 +131,7 @@ namespace NorroDex
 		{
 			if (this.m_player == null)
 			{
-				this.m_customPresenter = EVRCustomPresenterWrapper_Create(GCHandle.ToIntPtr(this.m_holder), s_presenterCallback);
+				this.m_customPresenter = EVRCustomPresenterWrapper_Create(GCHandle.ToIntPtr(this.m_holder), s_presentSurfaceCallback, s_presenterCallback);
 				this.m_player = CPlayer_Create(hwnd, this.m_customPresenter);
 			}
 			CPlayer_OpenURL(this.m_player, url, lastPos);
@@ -226,32 +226,25 @@ namespace NorroDex
 		}
 
 		/// <summary>
-		/// The presenter calls back with the handle it holds; the handle leads to the player.
+		/// The presenter's end of stream, with the handle it holds; the handle leads to the player.
+		/// Its frames go to Module1.PresenterWrapperPresentSurface.
 		/// </summary>
-		private static void OnPresenterEvent(IntPtr holder, int presenterEvent, IntPtr pSurface)
+		private static void OnPresenterEvent(IntPtr holder)
 		{
 			MediaPlayer player = GCHandle.FromIntPtr(holder).Target as MediaPlayer;
-			if (player == null)
+			if (player != null)
 			{
-				return;
-			}
-			switch (presenterEvent)
-			{
-				case 0:
-					player.InvokeNewAllocatorSurface(pSurface);
-					break;
-				case 1:
-					player.InvokeNewAllocatorFrame();
-					break;
-				case 2:
-					player.InvokeEndOfStream();
-					break;
+				player.InvokeEndOfStream();
 			}
 		}
 
-		private delegate void PresenterCallback(IntPtr holder, int presenterEvent, IntPtr pSurface);
+		private delegate void PresenterCallback(IntPtr holder);
+
+		private unsafe delegate int PresentSurfaceCallback(EVRCustomPresenterWrapper* wrapper, IDirect3DSurface9* pSurface);
 
 		private static readonly PresenterCallback s_presenterCallback = OnPresenterEvent;
+
+		private static readonly unsafe PresentSurfaceCallback s_presentSurfaceCallback = Module1.PresenterWrapperPresentSurface;
 
 		public unsafe void SetMute([MarshalAs(UnmanagedType.U1)] bool value )
 		{
@@ -309,7 +302,7 @@ namespace NorroDex
 		unsafe static extern void CPlayer_SetMute(CPlayer* player,  [MarshalAs(UnmanagedType.U1)] bool isEnabled);
 
 		[DllImport("libManaged.dll", EntryPoint = "EVRCustomPresenterWrapper_Create")]
-		unsafe static extern EVRCustomPresenterWrapper* EVRCustomPresenterWrapper_Create(IntPtr holder, PresenterCallback callback);
+		unsafe static extern EVRCustomPresenterWrapper* EVRCustomPresenterWrapper_Create(IntPtr holder, PresentSurfaceCallback presentSurface, PresenterCallback endOfStream);
 
 		[DllImport("libManaged.dll", EntryPoint = "EVRCustomPresenterWrapper_Release")]
 		unsafe static extern void EVRCustomPresenterWrapper_Release(EVRCustomPresenterWrapper* presenter);
