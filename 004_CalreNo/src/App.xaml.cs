@@ -8,7 +8,11 @@ namespace CalreNo
     /// </summary>
     public partial class App : Application
     {
-        public static string IpAddress { get; private set; }
+        /// <summary>
+        /// The loopback address until startup sets it, so that the window a bad start still opens
+        /// closes cleanly.
+        /// </summary>
+        public static string IpAddress { get; private set; } = "127.0.0.1";
         public static int PortNo { get; private set; }
         public static int TunerId { get; private set; }
 
