@@ -198,12 +198,12 @@ internal static extern double _hypot(double x, double y);
 [SuppressUnmanagedCodeSecurity]
 internal static extern void ContainerOrphanAll(std._Container_base0* container);
 
-[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="?_Xlength_error@std@@YAXPBD@Z", SetLastError=true)]
+[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="?_Xbad_alloc@std@@YAXXZ", SetLastError=true)]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 [SuppressUnmanagedCodeSecurity]
 internal static extern void ThrowBadAlloc();
 
-[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="?_Xbad_alloc@std@@YAXXZ", SetLastError=true)]
+[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.Cdecl, EntryPoint="?_Xlength_error@std@@YAXPBD@Z", SetLastError=true)]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 [SuppressUnmanagedCodeSecurity]
 internal static extern void ThrowLengthError(sbyte* message);
@@ -384,7 +384,7 @@ internal static extern void RingBufferUnlockData(LorrazoRingBuffer* buffer);
 [SuppressUnmanagedCodeSecurity]
 internal static extern int LorrazoClientTaskRecvData(LorrazoClientTask* task, byte* buffer, int size);
 
-[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.ThisCall, EntryPoint="??0LorrazoEvent@@QEAA@XZ", SetLastError=true)]
+[DllImport("MediaFoundationInterop.dll", CallingConvention=CallingConvention.ThisCall, EntryPoint="??1LorrazoEvent@@QEAA@XZ", SetLastError=true)]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 [SuppressUnmanagedCodeSecurity]
 internal static extern void LorrazoEventRelease(LorrazoEvent* lorrazoEvent);
@@ -2695,7 +2695,7 @@ internal static unsafe int PresenterRegisterCallback(EVRCustomPresenter* present
 
 {
 
-apa((D3DPresentEngine*)*(int*)((nint)presenter + 292), pCallback);
+apa((D3DPresentEngine*)*(int*)((nint)presenter + 328), pCallback);
 return 0;
 }
 
@@ -2703,7 +2703,7 @@ internal static unsafe int PresenterSetBufferCount(EVRCustomPresenter* presenter
 
 {
 
-return PresentEngineSetBufferCount((D3DPresentEngine*)*(int*)((nint)presenter + 288), bufferCount);
+return PresentEngineSetBufferCount((D3DPresentEngine*)*(int*)((nint)presenter + 328), bufferCount);
 }
 
 internal static unsafe int PresenterIsInTrustedVideoMode(EVRCustomPresenter* presenter, int* pYes)
@@ -3329,7 +3329,7 @@ uint count = *__pexit_list_size;
 }
 catch (OutOfMemoryException)
 {
-IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4u + 8u)));
+IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4u + 16u)));
 end = (delegate*<void>*)((nint)grown.ToPointer() - (nint)begin + (nint)end);
 begin = (delegate*<void>*)grown.ToPointer();
 *__pexit_list_size = *__pexit_list_size + 4u;

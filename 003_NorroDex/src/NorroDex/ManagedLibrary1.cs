@@ -269,11 +269,11 @@ namespace NorroDex
 
 		/// <summary>
 		/// The handle is freed only on the Dispose() path, because while it is allocated the object
-		/// cannot be finalized at all.
+		/// cannot be finalized at all; a second Dispose finds it freed and does nothing.
 		/// </summary>
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
 		{
-			if (A_0)
+			if (A_0 && this.m_holder.IsAllocated)
 			{
 				this.m_holder.Free();
 			}
