@@ -72,11 +72,11 @@ namespace DraraLor
         {
             set
             {
-                // Switches to buttonImage3 only when IsOther goes from false to true; clearing it
-                // leaves the icon as is until IsChecked changes.
+                // Switches to buttonImage3 only when IsOther goes from false to true while
+                // unchecked; otherwise the icon stays as is until IsChecked changes.
                 if (!isOther) 
                 {
-                    if (value == true)
+                    if (value == true && IsChecked == false)
                     {
                         icon.Source = buttonImage3;
                     }

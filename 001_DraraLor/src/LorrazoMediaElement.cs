@@ -127,11 +127,11 @@ namespace DraraLor
             {
                 this.SetBackBuffer(pSurface);
 
-                // The show is posted only while the element is not visible, so later surfaces skip
-                // the dispatcher round trip.
-                if (this.Visibility != Visibility.Visible)
+                // Surfaces arrive on the player's thread, so Visibility is read on the dispatcher;
+                // the show happens only while the element is not visible.
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    if (this.Visibility != Visibility.Visible)
                     {
                         // Checked on the dispatcher so FirstFrame fires at most once per Open,
                         // even when several surfaces queued this callback before the element
@@ -151,8 +151,8 @@ namespace DraraLor
                         {
                             this.Visibility = Visibility.Visible;
                         }
-                    }));
-                }
+                    }
+                }));
             }
         }
 

@@ -111,6 +111,7 @@ namespace DraraLor
 		{
 			int hdcp = MediaPlayer.CheckProtect();
 			if(hdcp==0)return;
+			hdcpTimer.Stop();
 			mediaElement.StopRender();
 			this.Dispatcher.BeginInvoke( new Action( () => {
 				IntPtr Handle = new WindowInteropHelper(this).Handle;
@@ -165,7 +166,9 @@ namespace DraraLor
 					if(is_Finish){
 						//終了したら-1を出力
 						await http.UpdateRecordInfo(env.RecordID, -1);
-					}else{
+					}else if(dispatcherTimer!=null){
+						// StartPlay makes dispatcherTimer: a window closed before playing keeps the
+						// saved position.
 						//終了したらその時間を出力
 						var vm = GetViewModel();
 						await http.UpdateRecordInfo(env.RecordID, vm.CurrentSec);
@@ -185,6 +188,7 @@ namespace DraraLor
 
 				menuGrid.Visibility = Visibility.Visible;
 				if(!vm.IsPin){
+					closeTimer.Stop();
 					closeTimer = new DispatcherTimer(DispatcherPriority.Normal);
 					closeTimer.Interval = new TimeSpan(0, 0, 0, 5); // 5秒のタイマー
 					closeTimer.Tick += new EventHandler(closeTimer_Tick);

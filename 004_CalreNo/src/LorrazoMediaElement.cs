@@ -62,21 +62,18 @@ namespace CalreNo
             if (!terminate)
             {
                 SetBackBuffer(pSurface);
-                if (this.Visibility != Visibility.Visible)
+                // Surface callbacks arrive off the UI thread, so the visibility check and event
+                // raising are marshalled through the Dispatcher; firstFrame1 is read and cleared
+                // there so FirstFrame1 fires at most once per Open.
+                this.Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    // Surface callbacks arrive off the UI thread, so event raising is marshalled
-                    // through the Dispatcher; firstFrame1 is read and cleared there so FirstFrame1
-                    // fires at most once per Open.
-                    this.Dispatcher.BeginInvoke((Action)(() =>
+                    if (this.Visibility != Visibility.Visible && firstFrame1)
                     {
-                        if (firstFrame1)
-                        {
-                            firstFrame1 = false;
-                            if (FirstFrame1 != null)
-                                FirstFrame1(this, EventArgs.Empty);
-                        }
-                    }));
-                }
+                        firstFrame1 = false;
+                        if (FirstFrame1 != null)
+                            FirstFrame1(this, EventArgs.Empty);
+                    }
+                }));
             }
         }
 
