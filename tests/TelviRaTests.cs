@@ -151,9 +151,10 @@ public class TelviRaTests
 		{
 			LorrazoHttpIF http = Client(device);
 			Assert.Empty(http.GetKeywords());
-			int id = http.AddKeyword(new KeywordRecord { Keyword = "ニュース", Priority = 2, OnlyOne = 1 }).Result;
+			int id = http.AddKeyword(new KeywordRecord { Keyword = "R&B ニュース", Priority = 2, OnlyOne = 1 }).Result;
 			Assert.True(id > 0);
-			Assert.Equal("ニュース", http.GetKeywords().Single().Keyword);
+			KeywordRecord added = http.GetKeywords().Single();
+			Assert.Equal(new object[] { "R&B ニュース", 2, 1 }, new object[] { added.Keyword, added.Priority, added.OnlyOne });
 			Assert.Equal(0, http.RemoveKeyword(id).Result);
 			Assert.True(http.RemoveKeyword(id).Result < 0);
 		}

@@ -49,6 +49,14 @@ namespace TelviRa
             }
         }
 
+        /// <summary>
+        /// OK or the close button: the poll ends with the dialog.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            dispatcherTimer.Stop();
+        }
+
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;

@@ -159,9 +159,9 @@ namespace TelviRa
                     model.UseHddId = "";
                 }
 
-                // When entries remain, the first one is made current on the service and shown as
-                // in use.
-                if (model.Hdds.Count > 0)
+                // When the deleted entry was in use and entries remain, the first one is made
+                // current on the service and shown as in use.
+                if (isUseHdd && model.Hdds.Count > 0)
                 {
                     if (lorrazoHttp.SelectHdd(model.Hdds[0].Id) != 0)
                     {

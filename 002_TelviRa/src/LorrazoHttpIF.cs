@@ -269,7 +269,7 @@ namespace TelviRa {
 
 			//POSTデータを作成
 			string postData =
-				"keyword=" + keyword.Keyword + "&"
+				"keyword=" + HttpUtility.UrlEncode(keyword.Keyword) + "&"
 				+ "priority=" + keyword.Priority + "&"
 				+ "only_one=" + keyword.OnlyOne;
 
@@ -367,7 +367,7 @@ namespace TelviRa {
 		public int SetEnvValue(string key, string val) {
 			//APIを呼び出す
 			string body = this.Get("http://" + this.IPAddress + ":"
-				+ this.PortNo + "/set_env_value?key=" + key + "&value=" + val);
+				+ this.PortNo + "/set_env_value?key=" + key + "&value=" + HttpUtility.UrlEncode(val));
 
 			GenericResult gr = null;
 

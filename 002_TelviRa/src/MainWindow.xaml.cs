@@ -770,15 +770,16 @@ namespace TelviRa
         }
 
         /// <summary>
-        /// Exited runs on a thread-pool thread, so StopLive is sent to the UI thread, where it
-        /// reads the view model.
+        /// Exited runs on a thread-pool thread, so the process is released and StopLive run on
+        /// the UI thread, where the watch buttons use p1 and StopLive reads the view model.
         /// </summary>
         private void p1_Exited(object sender, EventArgs e) {
             
-            p1.Dispose();
-            p1 = null;
-            
-            this.Dispatcher.Invoke(() => StopLive(0));
+            this.Dispatcher.Invoke(() => {
+                p1.Dispose();
+                p1 = null;
+                StopLive(0);
+            });
         }
 
         private void Tuner2Button_Click(object sender, RoutedEventArgs e) {
@@ -819,10 +820,11 @@ namespace TelviRa
 
         private void p2_Exited(object sender, EventArgs e) {
             
-            p2.Dispose();
-            p2 = null;
-            
-            this.Dispatcher.Invoke(() => StopLive(1));
+            this.Dispatcher.Invoke(() => {
+                p2.Dispose();
+                p2 = null;
+                StopLive(1);
+            });
         }
 
         private void Tuner3Button_Click(object sender, RoutedEventArgs e)
@@ -867,10 +869,12 @@ namespace TelviRa
 
         private void p3_Exited(object sender, EventArgs e)
         {
-            p3.Dispose();
-            p3 = null;
-
-            this.Dispatcher.Invoke(() => StopLive(2));
+            this.Dispatcher.Invoke(() =>
+            {
+                p3.Dispose();
+                p3 = null;
+                StopLive(2);
+            });
         }
         
         /// <summary>

@@ -153,7 +153,7 @@ namespace TelviRa
                 // A null type empties the channel list and clears the channel selection.
                 if (selectedType == null)
                 {
-                    Freqs.Clear();
+                    Freqs = new List<ManualScanFreqModel>();
                     SelectedFreq = null;
                     return;
                 }

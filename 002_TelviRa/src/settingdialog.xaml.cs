@@ -140,7 +140,8 @@ namespace TelviRa
             LorrazoHttpIF httpIF = new LorrazoHttpIF() { IPAddress = viewModel.IpAddress, PortNo = viewModel.PortNo };
 
             // EPG取得設定の保存
-            if (httpIF.SetEnvValue("do_epg", viewModel.SelectedDoEpg.DoEpg.ToString()) != 0)
+            // Nothing is selected when loading failed, and nothing is saved then.
+            if (viewModel.SelectedDoEpg != null && httpIF.SetEnvValue("do_epg", viewModel.SelectedDoEpg.DoEpg.ToString()) != 0)
             {
                 MessageBox.Show("設置値の編集に失敗しました。", "確認", MessageBoxButton.OK, MessageBoxImage.Error);
             }
