@@ -54,8 +54,8 @@ namespace DraraLor
         {
             set
             {
-                // Not displayed here; it shows once IsOther turns true or IsChecked turns false
-                // with IsOther set.
+                // Not displayed here; it shows once IsOther turns true while unchecked or
+                // IsChecked turns false with IsOther set.
                 this.buttonImage3 = value;
             }
         }
