@@ -1,6 +1,6 @@
 // Stand-in: the Windows SDK, Media Foundation, Direct3D 9, OPM, crypto and MSVC C++ runtime types
 // that Module1.cs (the decompiled mixed-mode module of NorroDex) points at. None of them can be
-// had here: each is an opaque declaration, in the form ManagedLibrary1.cs uses for its native
+// had here: each is an opaque declaration, in the form MediaPlayer.cs uses for its native
 // types, only so that Module1's pointers and signatures compile. Compiled into NorroDex.
 
 internal struct _GUID { }

@@ -271,9 +271,9 @@ namespace NorroDex
 		/// The handle is freed only on the Dispose() path, because while it is allocated the object
 		/// cannot be finalized at all; a second Dispose finds it freed and does nothing.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0 && this.m_holder.IsAllocated)
+			if (disposing && this.m_holder.IsAllocated)
 			{
 				this.m_holder.Free();
 			}
