@@ -1,14 +1,14 @@
-// Stand-in: the C++/CLI runtime's start-up classes (the <CrtImplementationDetails> namespace,
-// which the decompiler named `b`) that Module1.cs names. The real ones come with the MSVC
-// compiler; these hold only the members Module1 calls. Compiled into NorroDex.
+// Stand-in: the C++/CLI runtime's start-up classes (the <CrtImplementationDetails> namespace)
+// that Module1.cs names. The real ones come with the MSVC compiler; these hold only the
+// members Module1 calls. Compiled into NorroDex.
 using System;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	internal struct LanguageSupport { }
 
 	// gcroot<String^>: one GCHandle held in native memory.
-	internal struct ls { }
+	internal struct gcroot { }
 
 	internal class Progress
 	{

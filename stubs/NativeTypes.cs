@@ -61,14 +61,14 @@ namespace MediaFoundationSamples
 	internal struct RefCountedObject { }
 	internal struct MediaTypeBuilder { }
 	internal struct VideoTypeBuilder { }
-	internal struct ap
+	internal struct SampleList
 	{
 		internal struct Node { }
 		internal struct POSITION { }
 	}
-	internal struct aw { }
-	internal struct ax { }
-	internal struct ay { }
+	internal struct VideoSampleList { }
+	internal struct AsyncCallback { }
+	internal struct ClearFunction { }
 }
 
 namespace std
@@ -95,22 +95,22 @@ namespace std
 		internal struct id { }
 	}
 	internal struct dd { }
-	internal struct dh { }
-	internal struct di { }
-	internal struct ed { }
-	internal struct ee { }
-	internal struct ef { }
-	internal struct eg { }
-	internal struct eh { }
-	internal struct ei { }
-	internal struct el { }
-	internal struct hm { }
-	internal struct hn { }
-	internal struct ho { }
+	internal struct String { }
+	internal struct StringValBase { }
+	internal struct HdcpVector { }
+	internal struct HdcpIterator { }
+	internal struct HdcpConstIterator { }
+	internal struct HdcpAllocator { }
+	internal struct HdcpVectorVal { }
+	internal struct HdcpWrapAllocator { }
+	internal struct HdcpVectorValBase { }
+	internal struct StringAllocator { }
+	internal struct StringVal { }
+	internal struct StringWrapAllocator { }
 	internal struct hu { }
 }
 
 namespace msclr.interop.details
 {
-	internal struct hl { }
+	internal struct char_buffer { }
 }

@@ -8,7 +8,7 @@ using System.Security;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Policy;
 using System.Security.Permissions;
-using b;
+using CrtImplementationDetails;
 
 internal unsafe partial class Module1
 
@@ -717,7 +717,7 @@ internal static unsafe void AutoLockDtor(MediaFoundationSamples.AutoLock* autoLo
 LeaveCriticalSection((_RTL_CRITICAL_SECTION*)*(int*)autoLock);
 }
 
-internal static unsafe int SampleListInsertAfter(MediaFoundationSamples.ap* list, IMFSample* item, MediaFoundationSamples.ap.Node* pBefore)
+internal static unsafe int SampleListInsertAfter(MediaFoundationSamples.SampleList* list, IMFSample* item, MediaFoundationSamples.SampleList.Node* pBefore)
 
 {
 
@@ -725,8 +725,8 @@ if (pBefore == null)
 {
 return -2147467261;
 }
-MediaFoundationSamples.ap.Node* node;
-MediaFoundationSamples.ap.Node* memory = (MediaFoundationSamples.ap.Node*)@new(12u);
+MediaFoundationSamples.SampleList.Node* node;
+MediaFoundationSamples.SampleList.Node* memory = (MediaFoundationSamples.SampleList.Node*)@new(12u);
 bool constructed = false;
 try
 {
@@ -754,7 +754,7 @@ if (node == null)
 {
 return -2147024882;
 }
-MediaFoundationSamples.ap.Node* next = (MediaFoundationSamples.ap.Node*)*(int*)((nint)pBefore + 4);
+MediaFoundationSamples.SampleList.Node* next = (MediaFoundationSamples.SampleList.Node*)*(int*)((nint)pBefore + 4);
 *(int*)((nint)pBefore + 4) = (int)node;
 *(int*)next = (int)node;
 *(int*)node = (int)pBefore;
@@ -764,7 +764,7 @@ return 0;
 
 }
 
-internal static unsafe int SampleListGetItemByNode(MediaFoundationSamples.ap* list, MediaFoundationSamples.ap.Node* pNode, IMFSample** ppItem)
+internal static unsafe int SampleListGetItemByNode(MediaFoundationSamples.SampleList* list, MediaFoundationSamples.SampleList.Node* pNode, IMFSample** ppItem)
 
 {
 
@@ -778,14 +778,14 @@ return -2147467261;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool SampleListIsEmpty(MediaFoundationSamples.ap* list)
+internal static unsafe bool SampleListIsEmpty(MediaFoundationSamples.SampleList* list)
 
 {
 
 return *(int*)((nint)list + 16) == 0;
 }
 
-internal static unsafe MediaFoundationSamples.ap.POSITION* SampleListFrontPosition(MediaFoundationSamples.ap* list, MediaFoundationSamples.ap.POSITION* position)
+internal static unsafe MediaFoundationSamples.SampleList.POSITION* SampleListFrontPosition(MediaFoundationSamples.SampleList* list, MediaFoundationSamples.SampleList.POSITION* position)
 
 {
 
@@ -800,7 +800,7 @@ else
 return position;
 }
 
-internal static unsafe MediaFoundationSamples.ap.POSITION* SampleListEndPosition(MediaFoundationSamples.ap* list, MediaFoundationSamples.ap.POSITION* position)
+internal static unsafe MediaFoundationSamples.SampleList.POSITION* SampleListEndPosition(MediaFoundationSamples.SampleList* list, MediaFoundationSamples.SampleList.POSITION* position)
 
 {
 
@@ -809,28 +809,28 @@ return position;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool PositionNotEquals(MediaFoundationSamples.ap.POSITION* left, MediaFoundationSamples.ap.POSITION* right)
+internal static unsafe bool PositionNotEquals(MediaFoundationSamples.SampleList.POSITION* left, MediaFoundationSamples.SampleList.POSITION* right)
 
 {
 
 return *(int*)left != *(int*)right;
 }
 
-internal static unsafe MediaFoundationSamples.ap.Node* SampleListFront(MediaFoundationSamples.ap* list)
+internal static unsafe MediaFoundationSamples.SampleList.Node* SampleListFront(MediaFoundationSamples.SampleList* list)
 
 {
 
-return (MediaFoundationSamples.ap.Node*)*(int*)((nint)list + 8);
+return (MediaFoundationSamples.SampleList.Node*)*(int*)((nint)list + 8);
 }
 
-internal static unsafe uint SampleListGetCount(MediaFoundationSamples.ap* list)
+internal static unsafe uint SampleListGetCount(MediaFoundationSamples.SampleList* list)
 
 {
 
 return (uint)(*(int*)((nint)list + 16));
 }
 
-internal static unsafe MediaFoundationSamples.ap.Node* NodeCtor(MediaFoundationSamples.ap.Node* node)
+internal static unsafe MediaFoundationSamples.SampleList.Node* NodeCtor(MediaFoundationSamples.SampleList.Node* node)
 
 {
 
@@ -839,7 +839,7 @@ internal static unsafe MediaFoundationSamples.ap.Node* NodeCtor(MediaFoundationS
 return node;
 }
 
-internal static unsafe MediaFoundationSamples.ap.Node* NodeCtor(MediaFoundationSamples.ap.Node* node, IMFSample* item)
+internal static unsafe MediaFoundationSamples.SampleList.Node* NodeCtor(MediaFoundationSamples.SampleList.Node* node, IMFSample* item)
 
 {
 
@@ -849,7 +849,7 @@ internal static unsafe MediaFoundationSamples.ap.Node* NodeCtor(MediaFoundationS
 return node;
 }
 
-internal static unsafe MediaFoundationSamples.ap.POSITION* PositionCtor(MediaFoundationSamples.ap.POSITION* position)
+internal static unsafe MediaFoundationSamples.SampleList.POSITION* PositionCtor(MediaFoundationSamples.SampleList.POSITION* position)
 
 {
 
@@ -857,7 +857,7 @@ internal static unsafe MediaFoundationSamples.ap.POSITION* PositionCtor(MediaFou
 return position;
 }
 
-internal static unsafe MediaFoundationSamples.ap.POSITION* PositionCtor(MediaFoundationSamples.ap.POSITION* position, MediaFoundationSamples.ap.Node* node)
+internal static unsafe MediaFoundationSamples.SampleList.POSITION* PositionCtor(MediaFoundationSamples.SampleList.POSITION* position, MediaFoundationSamples.SampleList.Node* node)
 
 {
 
@@ -865,18 +865,18 @@ internal static unsafe MediaFoundationSamples.ap.POSITION* PositionCtor(MediaFou
 return position;
 }
 
-internal static unsafe void SampleListClear(MediaFoundationSamples.ap* list, MediaFoundationSamples.ay* clear_fn)
+internal static unsafe void SampleListClear(MediaFoundationSamples.SampleList* list, MediaFoundationSamples.ClearFunction* clear_fn)
 
 {
 
-MediaFoundationSamples.ap* anchor = (MediaFoundationSamples.ap*)((nint)list + 4);
-MediaFoundationSamples.ap.Node* node = (MediaFoundationSamples.ap.Node*)*(int*)((nint)list + 8);
+MediaFoundationSamples.SampleList* anchor = (MediaFoundationSamples.SampleList*)((nint)list + 4);
+MediaFoundationSamples.SampleList.Node* node = (MediaFoundationSamples.SampleList.Node*)*(int*)((nint)list + 8);
 if ((nint)node != (nint)anchor)
 {
-MediaFoundationSamples.ap.Node* next;
+MediaFoundationSamples.SampleList.Node* next;
 do
 {
-next = (MediaFoundationSamples.ap.Node*)*(int*)((nint)node + 4);
+next = (MediaFoundationSamples.SampleList.Node*)*(int*)((nint)node + 4);
 delete((void*)node);
 node = next;
 } while ((nint)next != (nint)anchor);
@@ -886,7 +886,7 @@ node = next;
 *(int*)((nint)list + 16) = 0;
 }
 
-internal static unsafe void SampleListNoOpClear(MediaFoundationSamples.ay* clearFunction, IMFSample** item)
+internal static unsafe void SampleListNoOpClear(MediaFoundationSamples.ClearFunction* clearFunction, IMFSample** item)
 
 {
 
@@ -960,10 +960,10 @@ internal static unsafe int MonitorEnumProc(HMONITOR__* hMonitor, HDC__* hdc, tag
 
 {
 
-return aex(pData, hMonitor, hdc, lprc);
+return HdcpManagerEnumMonitor(pData, hMonitor, hdc, lprc);
 }
 
-internal static unsafe std.ed* HdcpVectorCtor(std.ed* vector)
+internal static unsafe std.HdcpVector* HdcpVectorCtor(std.HdcpVector* vector)
 
 {
 
@@ -974,14 +974,14 @@ return vector;
 
 }
 
-internal static unsafe void HdcpVectorDtor(std.ed* vector)
+internal static unsafe void HdcpVectorDtor(std.HdcpVector* vector)
 
 {
 
 HdcpVectorTidy(vector);
 }
 
-internal static unsafe std.ee* HdcpVectorBegin(std.ed* vector, std.ee* result)
+internal static unsafe std.HdcpIterator* HdcpVectorBegin(std.HdcpVector* vector, std.HdcpIterator* result)
 
 {
 
@@ -990,7 +990,7 @@ return result;
 
 }
 
-internal static unsafe std.ee* HdcpVectorEnd(std.ed* vector, std.ee* result)
+internal static unsafe std.HdcpIterator* HdcpVectorEnd(std.HdcpVector* vector, std.HdcpIterator* result)
 
 {
 
@@ -999,7 +999,7 @@ return result;
 
 }
 
-internal static unsafe void HdcpVectorPushBack(std.ed* vector, LorrazoHdcp** _Val)
+internal static unsafe void HdcpVectorPushBack(std.HdcpVector* vector, LorrazoHdcp** _Val)
 
 {
 
@@ -1010,7 +1010,7 @@ if (inside)
 nint index = ((nint)_Val - *(int*)vector) >> 2;
 if ((int)last == *(int*)((nint)vector + 8))
 {
-afj(vector, 1u);
+HdcpVectorReserve(vector, 1u);
 }
 LorrazoHdcp** source = (LorrazoHdcp**)(index * 4 + *(int*)vector);
 LorrazoHdcp** target = (LorrazoHdcp**)*(int*)((nint)vector + 4);
@@ -1036,7 +1036,7 @@ else
 {
 if ((int)last == *(int*)((nint)vector + 8))
 {
-afj(vector, 1u);
+HdcpVectorReserve(vector, 1u);
 }
 LorrazoHdcp** target = (LorrazoHdcp**)*(int*)((nint)vector + 4);
 if (target != null)
@@ -1047,7 +1047,7 @@ if (target != null)
 }
 }
 
-internal static unsafe void HdcpVectorClear(std.ed* vector)
+internal static unsafe void HdcpVectorClear(std.HdcpVector* vector)
 
 {
 
@@ -1055,7 +1055,7 @@ ContainerOrphanAll((std._Container_base0*)vector);
 *(int*)((nint)vector + 4) = *(int*)vector;
 }
 
-internal static unsafe LorrazoHdcp** HdcpIteratorDeref(std.ee* iterator)
+internal static unsafe LorrazoHdcp** HdcpIteratorDeref(std.HdcpIterator* iterator)
 
 {
 
@@ -1063,28 +1063,28 @@ return (LorrazoHdcp**)*(int*)iterator;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool HdcpConstIteratorNotEquals(std.ef* iterator, std.ef* _Right)
+internal static unsafe bool HdcpConstIteratorNotEquals(std.HdcpConstIterator* iterator, std.HdcpConstIterator* _Right)
 
 {
 
 return *(int*)iterator != *(int*)_Right;
 }
 
-internal static unsafe void HdcpVectorDestroyRange(std.ed* vector, LorrazoHdcp** _First, LorrazoHdcp** _Last)
+internal static unsafe void HdcpVectorDestroyRange(std.HdcpVector* vector, LorrazoHdcp** _First, LorrazoHdcp** _Last)
 
 {
 
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool HdcpVectorInside(std.ed* vector, LorrazoHdcp** _Ptr)
+internal static unsafe bool HdcpVectorInside(std.HdcpVector* vector, LorrazoHdcp** _Ptr)
 
 {
 
 return (nuint)(nint)_Ptr < (uint)(*(int*)((nint)vector + 4)) && (uint)(*(int*)vector) <= (nuint)(nint)_Ptr;
 }
 
-internal static unsafe void HdcpVectorTidy(std.ed* vector)
+internal static unsafe void HdcpVectorTidy(std.HdcpVector* vector)
 
 {
 
@@ -1098,20 +1098,20 @@ delete((void*)*(int*)vector);
 }
 }
 
-internal static unsafe void HdcpVectorDestroy(std.ed* vector, LorrazoHdcp** first, LorrazoHdcp** last)
+internal static unsafe void HdcpVectorDestroy(std.HdcpVector* vector, LorrazoHdcp** first, LorrazoHdcp** last)
 
 {
 
 }
 
-internal static unsafe std.eg* HdcpAllocatorCtor(std.eg* allocator)
+internal static unsafe std.HdcpAllocator* HdcpAllocatorCtor(std.HdcpAllocator* allocator)
 
 {
 
 return allocator;
 }
 
-internal static unsafe std.eh* HdcpVectorValCtor(std.eh* vectorVal, std.eg* allocator)
+internal static unsafe std.HdcpVectorVal* HdcpVectorValCtor(std.HdcpVectorVal* vectorVal, std.HdcpAllocator* allocator)
 
 {
 
@@ -1121,14 +1121,14 @@ internal static unsafe std.eh* HdcpVectorValCtor(std.eh* vectorVal, std.eg* allo
 return vectorVal;
 }
 
-internal static unsafe std.ei* HdcpVectorGetAllocator(std.eh* vectorVal, std.ei* result)
+internal static unsafe std.HdcpWrapAllocator* HdcpVectorGetAllocator(std.HdcpVectorVal* vectorVal, std.HdcpWrapAllocator* result)
 
 {
 
 return result;
 }
 
-internal static unsafe std.ee* HdcpIteratorCtor(std.ee* iterator, LorrazoHdcp** _Parg, std._Container_base0* _Pvector)
+internal static unsafe std.HdcpIterator* HdcpIteratorCtor(std.HdcpIterator* iterator, LorrazoHdcp** _Parg, std._Container_base0* _Pvector)
 
 {
 
@@ -1136,7 +1136,7 @@ internal static unsafe std.ee* HdcpIteratorCtor(std.ee* iterator, LorrazoHdcp** 
 return iterator;
 }
 
-internal static unsafe std.ee* HdcpIteratorIncrement(std.ee* iterator)
+internal static unsafe std.HdcpIterator* HdcpIteratorIncrement(std.HdcpIterator* iterator)
 
 {
 
@@ -1144,7 +1144,7 @@ internal static unsafe std.ee* HdcpIteratorIncrement(std.ee* iterator)
 return iterator;
 }
 
-internal static unsafe LorrazoHdcp** HdcpConstIteratorDeref(std.ef* iterator)
+internal static unsafe LorrazoHdcp** HdcpConstIteratorDeref(std.HdcpConstIterator* iterator)
 
 {
 
@@ -1152,35 +1152,35 @@ return (LorrazoHdcp**)*(int*)iterator;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool HdcpConstIteratorEquals(std.ef* iterator, std.ef* _Right)
+internal static unsafe bool HdcpConstIteratorEquals(std.HdcpConstIterator* iterator, std.HdcpConstIterator* _Right)
 
 {
 
 return *(int*)iterator == *(int*)_Right;
 }
 
-internal static unsafe uint HdcpVectorUnusedCapacity(std.ed* vector)
+internal static unsafe uint HdcpVectorUnusedCapacity(std.HdcpVector* vector)
 
 {
 
 return (uint)((*(int*)((nint)vector + 8) - *(int*)((nint)vector + 4)) >> 2);
 }
 
-internal static unsafe uint HdcpVectorSize(std.ed* vector)
+internal static unsafe uint HdcpVectorSize(std.HdcpVector* vector)
 
 {
 
 return (uint)((*(int*)((nint)vector + 4) - *(int*)vector) >> 2);
 }
 
-internal static unsafe uint HdcpVectorMaxSize(std.ed* vector)
+internal static unsafe uint HdcpVectorMaxSize(std.HdcpVector* vector)
 
 {
 
 return 1073741823u;
 }
 
-internal static unsafe uint HdcpVectorGrowTo(std.ed* vector, uint _Count)
+internal static unsafe uint HdcpVectorGrowTo(std.HdcpVector* vector, uint _Count)
 
 {
 
@@ -1191,21 +1191,21 @@ return grown >= _Count ? grown : _Count;
 
 }
 
-internal static unsafe std.ei* HdcpWrapAllocatorCtor(std.ei* allocator)
+internal static unsafe std.HdcpWrapAllocator* HdcpWrapAllocatorCtor(std.HdcpWrapAllocator* allocator)
 
 {
 
 return allocator;
 }
 
-internal static unsafe void HdcpWrapDeallocate(std.ei* allocator, LorrazoHdcp** _Ptr, uint _Count)
+internal static unsafe void HdcpWrapDeallocate(std.HdcpWrapAllocator* allocator, LorrazoHdcp** _Ptr, uint _Count)
 
 {
 
 delete((void*)_Ptr);
 }
 
-internal static unsafe std.el* HdcpVectorValBaseCtor(std.el* vectorVal)
+internal static unsafe std.HdcpVectorValBase* HdcpVectorValBaseCtor(std.HdcpVectorValBase* vectorVal)
 
 {
 
@@ -1215,7 +1215,7 @@ internal static unsafe std.el* HdcpVectorValBaseCtor(std.el* vectorVal)
 return vectorVal;
 }
 
-internal static unsafe std.ef* HdcpConstIteratorCtor(std.ef* iterator, LorrazoHdcp** _Parg, std._Container_base0* _Pvector)
+internal static unsafe std.HdcpConstIterator* HdcpConstIteratorCtor(std.HdcpConstIterator* iterator, LorrazoHdcp** _Parg, std._Container_base0* _Pvector)
 
 {
 
@@ -1223,7 +1223,7 @@ internal static unsafe std.ef* HdcpConstIteratorCtor(std.ef* iterator, LorrazoHd
 return iterator;
 }
 
-internal static unsafe std.ef* HdcpConstIteratorIncrement(std.ef* iterator)
+internal static unsafe std.HdcpConstIterator* HdcpConstIteratorIncrement(std.HdcpConstIterator* iterator)
 
 {
 
@@ -1231,27 +1231,27 @@ internal static unsafe std.ef* HdcpConstIteratorIncrement(std.ef* iterator)
 return iterator;
 }
 
-internal static unsafe void HdcpConstIteratorCopy(std.ef* iterator, std.ef* source)
+internal static unsafe void HdcpConstIteratorCopy(std.HdcpConstIterator* iterator, std.HdcpConstIterator* source)
 
 {
 
 }
 
-internal static unsafe uint HdcpVectorCapacity(std.ed* vector)
+internal static unsafe uint HdcpVectorCapacity(std.HdcpVector* vector)
 
 {
 
 return (uint)((*(int*)((nint)vector + 8) - *(int*)vector) >> 2);
 }
 
-internal static unsafe void HdcpDeallocate(std.eg* allocator, LorrazoHdcp** _Ptr, uint count)
+internal static unsafe void HdcpDeallocate(std.HdcpAllocator* allocator, LorrazoHdcp** _Ptr, uint count)
 
 {
 
 delete((void*)_Ptr);
 }
 
-internal static unsafe LorrazoHdcp** HdcpWrapAllocate(std.ei* allocator, uint _Count)
+internal static unsafe LorrazoHdcp** HdcpWrapAllocate(std.HdcpWrapAllocator* allocator, uint _Count)
 
 {
 
@@ -1272,14 +1272,14 @@ return (LorrazoHdcp**)memory;
 
 }
 
-internal static unsafe uint HdcpWrapMaxSize(std.ei* allocator)
+internal static unsafe uint HdcpWrapMaxSize(std.HdcpWrapAllocator* allocator)
 
 {
 
 return 1073741823u;
 }
 
-internal static unsafe LorrazoHdcp** HdcpAllocate(std.eg* allocator, uint _Count)
+internal static unsafe LorrazoHdcp** HdcpAllocate(std.HdcpAllocator* allocator, uint _Count)
 
 {
 
@@ -1300,14 +1300,14 @@ return (LorrazoHdcp**)memory;
 
 }
 
-internal static unsafe uint HdcpAllocTraitsMaxSize(std.eg* _Al)
+internal static unsafe uint HdcpAllocTraitsMaxSize(std.HdcpAllocator* _Al)
 
 {
 
 return 1073741823u;
 }
 
-internal static unsafe uint HdcpAllocatorMaxSize(std.eg* allocator)
+internal static unsafe uint HdcpAllocatorMaxSize(std.HdcpAllocator* allocator)
 
 {
 
@@ -1321,7 +1321,7 @@ internal static unsafe LorrazoHdcp** HdcpForward(LorrazoHdcp** _Val)
 return _Val;
 }
 
-internal static unsafe void HdcpWrapConstruct(std.ei* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
+internal static unsafe void HdcpWrapConstruct(std.HdcpWrapAllocator* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
 
 {
 
@@ -1344,7 +1344,7 @@ delete((void*)place, (void*)_Ptr);
 }
 }
 
-internal static unsafe void HdcpWrapConstructValue(std.ei* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
+internal static unsafe void HdcpWrapConstructValue(std.HdcpWrapAllocator* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
 
 {
 
@@ -1354,13 +1354,13 @@ if (_Ptr != null)
 }
 }
 
-internal static unsafe void HdcpDestroyRange(LorrazoHdcp** _First, LorrazoHdcp** _Last, std.ei* _Al)
+internal static unsafe void HdcpDestroyRange(LorrazoHdcp** _First, LorrazoHdcp** _Last, std.HdcpWrapAllocator* _Al)
 
 {
 
 }
 
-internal static unsafe LorrazoHdcp** HdcpVectorUmove(std.ed* vector, LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Ptr)
+internal static unsafe LorrazoHdcp** HdcpVectorUmove(std.HdcpVector* vector, LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Ptr)
 
 {
 
@@ -1396,7 +1396,7 @@ internal static unsafe LorrazoHdcp** HdcpForwardArg(LorrazoHdcp** _Arg)
 return _Arg;
 }
 
-internal static unsafe void HdcpAllocTraitsConstruct(std.eg* _Al, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
+internal static unsafe void HdcpAllocTraitsConstruct(std.HdcpAllocator* _Al, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
 
 {
 
@@ -1427,7 +1427,7 @@ internal static unsafe LorrazoHdcp** HdcpForwardRef(LorrazoHdcp** _Arg)
 return _Arg;
 }
 
-internal static unsafe void HdcpAllocTraitsConstructValue(std.eg* _Al, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
+internal static unsafe void HdcpAllocTraitsConstructValue(std.HdcpAllocator* _Al, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
 
 {
 
@@ -1445,13 +1445,13 @@ return default(std._Scalar_ptr_iterator_tag);
 
 }
 
-internal static unsafe void HdcpDestroyRange(LorrazoHdcp** _First, LorrazoHdcp** _Last, std.ei* _Al, std._Scalar_ptr_iterator_tag category)
+internal static unsafe void HdcpDestroyRange(LorrazoHdcp** _First, LorrazoHdcp** _Last, std.HdcpWrapAllocator* _Al, std._Scalar_ptr_iterator_tag category)
 
 {
 
 }
 
-internal static unsafe LorrazoHdcp** HdcpUninitializedMove(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.ei* _Al)
+internal static unsafe LorrazoHdcp** HdcpUninitializedMove(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.HdcpWrapAllocator* _Al)
 
 {
 
@@ -1459,7 +1459,7 @@ uint byteCount = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
 return (LorrazoHdcp**)((nint)memmove((void*)_Dest, (void*)_First, byteCount) + (int)byteCount);
 }
 
-internal static unsafe void HdcpAllocatorConstruct(std.eg* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** _Val)
+internal static unsafe void HdcpAllocatorConstruct(std.HdcpAllocator* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** _Val)
 
 {
 
@@ -1469,7 +1469,7 @@ if (_Ptr != null)
 }
 }
 
-internal static unsafe void HdcpAllocatorConstructGuarded(std.eg* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
+internal static unsafe void HdcpAllocatorConstructGuarded(std.HdcpAllocator* allocator, LorrazoHdcp** _Ptr, LorrazoHdcp** value)
 
 {
 
@@ -1499,7 +1499,7 @@ internal static unsafe LorrazoHdcp** HdcpMoveIdentity(LorrazoHdcp** _Src)
 return _Src;
 }
 
-internal static unsafe LorrazoHdcp** HdcpUninitializedCopy(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.ei* _Al)
+internal static unsafe LorrazoHdcp** HdcpUninitializedCopy(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.HdcpWrapAllocator* _Al)
 
 {
 
@@ -1522,7 +1522,7 @@ internal static unsafe LorrazoHdcp** HdcpNullPointer(LorrazoHdcp** value)
 return null;
 }
 
-internal static unsafe LorrazoHdcp** HdcpUninitCopyScalar(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.ei* allocator, LorrazoHdcp** typeTag, std._Scalar_ptr_iterator_tag category)
+internal static unsafe LorrazoHdcp** HdcpUninitCopyScalar(LorrazoHdcp** _First, LorrazoHdcp** _Last, LorrazoHdcp** _Dest, std.HdcpWrapAllocator* allocator, LorrazoHdcp** typeTag, std._Scalar_ptr_iterator_tag category)
 
 {
 
@@ -1702,36 +1702,36 @@ return 0;
 }
 
 [SpecialName]
-internal static unsafe std.dh* StringCtor(std.dh* text, std.dh* _Right)
+internal static unsafe std.String* StringCtor(std.String* text, std.String* _Right)
 
 {
 
 *(int*)((nint)text + 16) = 0;
 *(int*)((nint)text + 20) = 0;
-aju(text, false, 0u);
-ajs(text, _Right, 0u, uint.MaxValue);
+StringTidy(text, false, 0u);
+StringAssign(text, _Right, 0u, uint.MaxValue);
 return text;
 }
 
-internal static unsafe std.dh* StringCtor(std.dh* text, sbyte* _Ptr)
+internal static unsafe std.String* StringCtor(std.String* text, sbyte* _Ptr)
 
 {
 
 *(int*)((nint)text + 16) = 0;
 *(int*)((nint)text + 20) = 0;
-aju(text, false, 0u);
-ajs(text, _Ptr, CharLength(_Ptr));
+StringTidy(text, false, 0u);
+StringAssign(text, _Ptr, CharLength(_Ptr));
 return text;
 }
 
-internal static unsafe void StringDtor(std.dh* text)
+internal static unsafe void StringDtor(std.String* text)
 
 {
 
-aju(text, true, 0u);
+StringTidy(text, true, 0u);
 }
 
-internal static unsafe msclr.interop.details.hl* CharBufferCtor(msclr.interop.details.hl* buffer, uint _size)
+internal static unsafe msclr.interop.details.char_buffer* CharBufferCtor(msclr.interop.details.char_buffer* buffer, uint _size)
 
 {
 
@@ -1739,21 +1739,21 @@ internal static unsafe msclr.interop.details.hl* CharBufferCtor(msclr.interop.de
 return buffer;
 }
 
-internal static unsafe void CharBufferDtor(msclr.interop.details.hl* buffer)
+internal static unsafe void CharBufferDtor(msclr.interop.details.char_buffer* buffer)
 
 {
 
 DeleteArray((void*)*(int*)buffer);
 }
 
-internal static unsafe sbyte* CharBufferGet(msclr.interop.details.hl* buffer)
+internal static unsafe sbyte* CharBufferGet(msclr.interop.details.char_buffer* buffer)
 
 {
 
 return (sbyte*)*(int*)buffer;
 }
 
-internal static unsafe sbyte* CharBufferRelease(msclr.interop.details.hl* buffer)
+internal static unsafe sbyte* CharBufferRelease(msclr.interop.details.char_buffer* buffer)
 
 {
 
@@ -1762,28 +1762,28 @@ sbyte* data = (sbyte*)*(int*)buffer;
 return data;
 }
 
-internal static unsafe std.dh* StringAssign(std.dh* text, sbyte* _Ptr)
+internal static unsafe std.String* StringAssign(std.String* text, sbyte* _Ptr)
 
 {
 
-return ajs(text, _Ptr, CharLength(_Ptr));
+return StringAssign(text, _Ptr, CharLength(_Ptr));
 }
 
-internal static unsafe uint StringSize(std.dh* text)
+internal static unsafe uint StringSize(std.String* text)
 
 {
 
 return (uint)(*(int*)((nint)text + 16));
 }
 
-internal static unsafe std.hm* StringAllocatorCtor(std.hm* allocator)
+internal static unsafe std.StringAllocator* StringAllocatorCtor(std.StringAllocator* allocator)
 
 {
 
 return allocator;
 }
 
-internal static unsafe std.hn* StringValCtor(std.hn* stringVal, std.hm* allocator)
+internal static unsafe std.StringVal* StringValCtor(std.StringVal* stringVal, std.StringAllocator* allocator)
 
 {
 
@@ -1793,14 +1793,14 @@ return stringVal;
 
 }
 
-internal static unsafe std.ho* StringValGetAllocator(std.hn* stringVal, std.ho* result)
+internal static unsafe std.StringWrapAllocator* StringValGetAllocator(std.StringVal* stringVal, std.StringWrapAllocator* result)
 
 {
 
 return result;
 }
 
-internal static unsafe std.ho* StringWrapAllocatorCopy(std.ho* allocator, std.ho* result)
+internal static unsafe std.StringWrapAllocator* StringWrapAllocatorCopy(std.StringWrapAllocator* allocator, std.StringWrapAllocator* result)
 
 {
 
@@ -1808,7 +1808,7 @@ return result;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool StringInside(std.dh* text, sbyte* _Ptr)
+internal static unsafe bool StringInside(std.String* text, sbyte* _Ptr)
 
 {
 
@@ -1824,35 +1824,35 @@ return true;
 return false;
 }
 
-internal static unsafe std.ho* StringWrapAllocatorCtor(std.ho* allocator)
+internal static unsafe std.StringWrapAllocator* StringWrapAllocatorCtor(std.StringWrapAllocator* allocator)
 
 {
 
 return allocator;
 }
 
-internal static unsafe std.ho* StringWrapAllocatorCtor(std.ho* allocator, std.hm* _Right)
+internal static unsafe std.StringWrapAllocator* StringWrapAllocatorCtor(std.StringWrapAllocator* allocator, std.StringAllocator* _Right)
 
 {
 
 return allocator;
 }
 
-internal static unsafe void StringWrapDeallocate(std.ho* allocator, sbyte* _Ptr, uint _Count)
+internal static unsafe void StringWrapDeallocate(std.StringWrapAllocator* allocator, sbyte* _Ptr, uint _Count)
 
 {
 
 delete((void*)_Ptr);
 }
 
-internal static unsafe std.hm* StringAllocatorCopy(std.hm* allocator, std.hm* _Al)
+internal static unsafe std.StringAllocator* StringAllocatorCopy(std.StringAllocator* allocator, std.StringAllocator* _Al)
 
 {
 
 return allocator;
 }
 
-internal static unsafe std.di* StringValBaseCtor(std.di* stringVal)
+internal static unsafe std.StringValBase* StringValBaseCtor(std.StringValBase* stringVal)
 
 {
 
@@ -1861,14 +1861,14 @@ internal static unsafe std.di* StringValBaseCtor(std.di* stringVal)
 return stringVal;
 }
 
-internal static unsafe uint StringMaxSize(std.dh* text)
+internal static unsafe uint StringMaxSize(std.String* text)
 
 {
 
 return 4294967294u;
 }
 
-internal static unsafe std.hm* StringAllocatorSelect(std.hm* allocator, std.hm* result)
+internal static unsafe std.StringAllocator* StringAllocatorSelect(std.StringAllocator* allocator, std.StringAllocator* result)
 
 {
 
@@ -1876,14 +1876,14 @@ return result;
 }
 
 [SpecialName]
-internal static unsafe std.hm* StringAllocatorCtor(std.hm* allocator, std.hm* source)
+internal static unsafe std.StringAllocator* StringAllocatorCtor(std.StringAllocator* allocator, std.StringAllocator* source)
 
 {
 
 return allocator;
 }
 
-internal static unsafe void StringDeallocate(std.hm* allocator, sbyte* _Ptr, uint count)
+internal static unsafe void StringDeallocate(std.StringAllocator* allocator, sbyte* _Ptr, uint count)
 
 {
 
@@ -1898,7 +1898,7 @@ internal static unsafe std.hu* StringHuAssign(std.hu* target, std.hu* source)
 return target;
 }
 
-internal static unsafe sbyte* StringWrapAllocate(std.ho* allocator, uint _Count)
+internal static unsafe sbyte* StringWrapAllocate(std.StringWrapAllocator* allocator, uint _Count)
 {
 void* memory = null;
 if (_Count != 0u)
@@ -1913,12 +1913,12 @@ return null;
 return (sbyte*)memory;
 }
 
-internal static unsafe uint StringWrapMaxSize(std.ho* allocator)
+internal static unsafe uint StringWrapMaxSize(std.StringWrapAllocator* allocator)
 {
 return uint.MaxValue;
 }
 
-internal static unsafe sbyte* StringAllocate(std.hm* allocator, uint _Count)
+internal static unsafe sbyte* StringAllocate(std.StringAllocator* allocator, uint _Count)
 {
 void* memory = null;
 if (_Count != 0u)
@@ -1933,17 +1933,17 @@ return null;
 return (sbyte*)memory;
 }
 
-internal static unsafe uint StringAllocTraitsMaxSize(std.hm* _Al)
+internal static unsafe uint StringAllocTraitsMaxSize(std.StringAllocator* _Al)
 {
 return uint.MaxValue;
 }
 
-internal static unsafe uint StringAllocatorMaxSize(std.hm* allocator)
+internal static unsafe uint StringAllocatorMaxSize(std.StringAllocator* allocator)
 {
 return uint.MaxValue;
 }
 
-internal static unsafe void StringWrapConstruct(std.ho* allocator, sbyte** _Ptr, sbyte** value)
+internal static unsafe void StringWrapConstruct(std.StringWrapAllocator* allocator, sbyte** _Ptr, sbyte** value)
 
 {
 
@@ -1966,7 +1966,7 @@ delete((void*)place, (void*)_Ptr);
 }
 }
 
-internal static unsafe void StringWrapDestroy(std.ho* allocator, sbyte** _Ptr)
+internal static unsafe void StringWrapDestroy(std.StringWrapAllocator* allocator, sbyte** _Ptr)
 
 {
 
@@ -2001,7 +2001,7 @@ internal static unsafe sbyte** CharPtrForward(sbyte** _Arg)
 return _Arg;
 }
 
-internal static unsafe void StringAllocTraitsConstruct(std.hm* _Al, sbyte** _Ptr, sbyte** value)
+internal static unsafe void StringAllocTraitsConstruct(std.StringAllocator* _Al, sbyte** _Ptr, sbyte** value)
 
 {
 
@@ -2025,13 +2025,13 @@ delete((void*)place, (void*)_Ptr);
 
 }
 
-internal static unsafe void StringAllocTraitsDestroy(std.hm* _Al, sbyte** _Ptr)
+internal static unsafe void StringAllocTraitsDestroy(std.StringAllocator* _Al, sbyte** _Ptr)
 
 {
 
 }
 
-internal static unsafe void StringAllocatorConstruct(std.hm* allocator, sbyte** _Ptr, sbyte** value)
+internal static unsafe void StringAllocatorConstruct(std.StringAllocator* allocator, sbyte** _Ptr, sbyte** value)
 
 {
 
@@ -2054,7 +2054,7 @@ delete((void*)place, (void*)_Ptr);
 }
 }
 
-internal static unsafe void StringAllocatorDestroy(std.hm* allocator, sbyte** _Ptr)
+internal static unsafe void StringAllocatorDestroy(std.StringAllocator* allocator, sbyte** _Ptr)
 
 {
 
@@ -2076,7 +2076,7 @@ internal static unsafe void RemoteLiveClientReceive(LorrazoRemoteLiveClient* cli
 
 {
 
-d.__l2.REMOTE_HEADER* header = (d.__l2.REMOTE_HEADER*)*(int*)((nint)client + 332);
+REMOTE_HEADER* header = (REMOTE_HEADER*)*(int*)((nint)client + 332);
 while (true)
 {
 uint received = (uint)(*(int*)((nint)client + 336));
@@ -2120,7 +2120,7 @@ RingBufferIgnoreEvent((LorrazoRingBuffer*)*(int*)((nint)client + 328), *(int*)((
 }
 else
 {
-als(client, (byte*)(*(int*)((nint)client + 332) + 32), size - 32);
+RemoteLiveClientProcessPayload(client, (byte*)(*(int*)((nint)client + 332) + 32), size - 32);
 RingBufferPush((LorrazoRingBuffer*)*(int*)((nint)client + 328), *(int*)((nint)header + 8), *(int*)((nint)header + 12), *(long*)((nint)header + 16), *(long*)((nint)header + 24), (byte*)(*(int*)((nint)client + 332) + 32), *(int*)header - 32);
 }
 *(int*)((nint)client + 336) = 0;
@@ -2170,7 +2170,7 @@ if (state == 4 || state == 5)
 {
 if (*(int*)((nint)player + 12) != 0 && *(int*)((nint)player + 16) != 0)
 {
-return amu(player);
+return PlayerStartPlayback(player);
 }
 return -2147418113;
 }
@@ -2181,7 +2181,7 @@ internal static unsafe int PlayerShutdown(CPlayer* player)
 
 {
 
-int hr = amt(player);
+int hr = PlayerCloseSession(player);
 void* closeEvent = (void*)*(int*)((nint)player + 36);
 if (closeEvent != null)
 {
@@ -2311,7 +2311,7 @@ internal static unsafe void VideoTypeBuilderSafeRelease(MediaFoundationSamples.V
 void* builder = (void*)*(int*)ppBuilder;
 if (builder != null)
 {
-anu((MediaFoundationSamples.RefCountedObject*)builder);
+RefCountedObjectRelease((MediaFoundationSamples.RefCountedObject*)builder);
 *(int*)ppBuilder = 0;
 }
 }
@@ -2364,14 +2364,14 @@ internal static void LockModule()
 
 {
 
-Interlocked.Increment(ref rz);
+Interlocked.Increment(ref moduleLockCount);
 }
 
 internal static void UnlockModule()
 
 {
 
-Interlocked.Decrement(ref rz);
+Interlocked.Decrement(ref moduleLockCount);
 }
 
 internal static unsafe int VideoTypeBuilderGetArea(MediaFoundationSamples.VideoTypeBuilder* builder, _MFVideoArea* pArea)
@@ -2382,7 +2382,7 @@ if (pArea == null)
 {
 return -2147467261;
 }
-return aqt((IMFMediaType*)*(int*)((nint)builder + 8), pArea);
+return MediaTypeGetVideoArea((IMFMediaType*)*(int*)((nint)builder + 8), pArea);
 }
 
 internal static unsafe int OffsetToInt(_MFOffset* offset)
@@ -2537,7 +2537,7 @@ internal static unsafe uint PresenterRelease(EVRCustomPresenter* presenter)
 
 {
 
-return anu((MediaFoundationSamples.RefCountedObject*)((nint)presenter - 8));
+return RefCountedObjectRelease((MediaFoundationSamples.RefCountedObject*)((nint)presenter - 8));
 }
 
 internal static unsafe IMFVideoDeviceID* AsInterface(IMFVideoDeviceID* deviceId)
@@ -2607,7 +2607,7 @@ internal static unsafe void FrameStepDtor(EVRCustomPresenter.FrameStep* frameSte
 
 {
 
-acw((MediaFoundationSamples.aw*)((nint)frameStep + 4));
+VideoSampleListDtor((MediaFoundationSamples.VideoSampleList*)((nint)frameStep + 4));
 }
 
 internal static unsafe IMFClockStateSink* AsInterface(IMFClockStateSink* clockStateSink)
@@ -2638,7 +2638,7 @@ internal static unsafe int PresenterStartScheduler(EVRCustomPresenter* presenter
 
 {
 
-return awc((Scheduler*)((nint)presenter + 128), *(int*)((nint)presenter + 332));
+return SchedulerStart((Scheduler*)((nint)presenter + 128), *(int*)((nint)presenter + 332));
 }
 
 internal static unsafe int PresenterStopScheduler(EVRCustomPresenter* presenter)
@@ -2657,7 +2657,7 @@ int hr = 0;
 *(int*)((nint)presenter + 68) = 1;
 if (*(int*)((nint)presenter + 64) == 1)
 {
-hr = atk(presenter);
+hr = PresenterStartFrameStep(presenter);
 }
 return hr;
 }
@@ -2668,7 +2668,7 @@ internal static unsafe void PresenterProcessOutputLoop(EVRCustomPresenter* prese
 
 while (*(int*)((nint)presenter + 292) != 0)
 {
-int hr = ats(presenter);
+int hr = PresenterProcessOutput(presenter);
 if (hr != 0)
 {
 if (hr != -1072861838)
@@ -2678,7 +2678,7 @@ return;
 break;
 }
 }
-ati(presenter);
+PresenterCheckEndOfStream(presenter);
 }
 
 internal static unsafe void PresenterReleaseResources(EVRCustomPresenter* presenter)
@@ -2686,16 +2686,16 @@ internal static unsafe void PresenterReleaseResources(EVRCustomPresenter* presen
 {
 
 *(int*)((nint)presenter + 288) = *(int*)((nint)presenter + 288) + 1;
-ate(presenter);
-acu((SamplePool*)((nint)presenter + 232));
-aos((D3DPresentEngine*)*(int*)((nint)presenter + 328));
+PresenterFlush(presenter);
+SamplePoolClear((SamplePool*)((nint)presenter + 232));
+PresentEngineReleaseResources((D3DPresentEngine*)*(int*)((nint)presenter + 328));
 }
 
 internal static unsafe int PresenterRegisterCallback(EVRCustomPresenter* presenter, IEVRPresenterCallback* pCallback)
 
 {
 
-apa((D3DPresentEngine*)*(int*)((nint)presenter + 328), pCallback);
+PresentEngineRegisterCallback((D3DPresentEngine*)*(int*)((nint)presenter + 328), pCallback);
 return 0;
 }
 
@@ -2752,7 +2752,7 @@ return 0;
 return -1072875852;
 }
 
-internal static unsafe int AsyncCallbackGetParameters(MediaFoundationSamples.ax* callback, uint* flags, uint* queue)
+internal static unsafe int AsyncCallbackGetParameters(MediaFoundationSamples.AsyncCallback* callback, uint* flags, uint* queue)
 
 {
 
@@ -2787,7 +2787,7 @@ CloseHandle((void*)*(int*)((nint)scheduler + 64));
 *(int*)((nint)scheduler + 64) = 0;
 CloseHandle((void*)*(int*)((nint)scheduler + 72));
 *(int*)((nint)scheduler + 72) = 0;
-awn((lk*)((nint)scheduler + 8));
+SchedulerSampleQueueClear((SchedulerSampleQueue*)((nint)scheduler + 8));
 timeEndPeriod(1u);
 return 0;
 
@@ -2801,7 +2801,7 @@ if (lpParameter == null)
 {
 return uint.MaxValue;
 }
-return awj((Scheduler*)lpParameter);
+return SchedulerThreadProcPrivate((Scheduler*)lpParameter);
 
 }
 
@@ -2899,7 +2899,7 @@ internal static bool DefaultDomainNeedsInitialization()
 
 {
 
-return (axb() && !abj) || (axc() && !abl && __native_startup_state == __enative_startup_state.__uninitialized);
+return (DefaultDomainHasPerProcess() && !defaultDomainInitializedPerProcess) || (DefaultDomainHasNative() && !defaultDomainInitializedNative && __native_startup_state == __enative_startup_state.__uninitialized);
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
@@ -2907,7 +2907,7 @@ internal static bool DefaultDomainNeedsUninitialization()
 
 {
 
-return abk;
+return defaultDomainNeedsUninitialization;
 }
 
 internal static void ResetInitialized()
@@ -2964,8 +2964,8 @@ internal static unsafe void InitializeDefaultAppDomain(LanguageSupport* support)
 
 {
 
-GcRootAssign((ls*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-axf();
+GcRootAssign((gcroot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+DefaultDomainInitialize();
 
 }
 
@@ -2975,7 +2975,7 @@ internal static unsafe void InitializeUninitializer(LanguageSupport* support)
 
 {
 
-GcRootAssign((ls*)support, "The C++ module failed to load during registration for the unload events.\n");
+GcRootAssign((gcroot*)support, "The C++ module failed to load during registration for the unload events.\n");
 RegisterModuleUninitializer(new EventHandler(DomainUnload));
 
 }
@@ -2995,14 +2995,14 @@ internal static unsafe int DefaultDomainExitCallback(void* cookie)
 {
 
 _exit_callback();
-abj = false;
-if (abu)
+defaultDomainInitializedPerProcess = false;
+if (defaultDomainStartedNative)
 {
 _cexit();
 __native_startup_state = __enative_startup_state.__uninitialized;
-abu = false;
+defaultDomainStartedNative = false;
 }
-abl = false;
+defaultDomainInitializedNative = false;
 return 0;
 
 }
@@ -3016,11 +3016,11 @@ internal static void DomainUnload(object source, EventArgs arguments)
 
 if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
 {
-bool lastDomain = Interlocked.Decrement(ref abm) == 0;
+bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
 CallAppExitCallbacks();
 if (lastDomain)
 {
-axw();
+DefaultDomainUninitialize();
 }
 }
 }
@@ -3034,11 +3034,11 @@ internal static unsafe void Cleanup(LanguageSupport* support, Exception innerExc
 
 try
 {
-bool lastDomain = Interlocked.Decrement(ref abm) == 0;
+bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
 CallAppExitCallbacks();
 if (lastDomain)
 {
-axw();
+DefaultDomainUninitialize();
 }
 }
 
@@ -3059,7 +3059,7 @@ internal static unsafe LanguageSupport* LanguageSupportCtor(LanguageSupport* sup
 
 {
 
-GcRootCtor((ls*)support);
+GcRootCtor((gcroot*)support);
 return support;
 
 }
@@ -3069,7 +3069,7 @@ internal static unsafe void LanguageSupportDtor(LanguageSupport* support)
 
 {
 
-GcRootDtor((ls*)support);
+GcRootDtor((gcroot*)support);
 }
 
 [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -3083,7 +3083,7 @@ bool countIncremented = false;
 RuntimeHelpers.PrepareConstrainedRegions();
 try
 {
-GcRootAssign((ls*)support, "The C++ module failed to load.\n");
+GcRootAssign((gcroot*)support, "The C++ module failed to load.\n");
 RuntimeHelpers.PrepareConstrainedRegions();
 try
 {
@@ -3092,11 +3092,11 @@ try
 
 finally
 {
-Interlocked.Increment(ref abm);
+Interlocked.Increment(ref appDomainCount);
 countIncremented = true;
 }
 
-axt(support);
+LanguageSupportInitializeCore(support);
 
 }
 
@@ -3106,7 +3106,7 @@ if (countIncremented)
 {
 Cleanup(support, exception);
 }
-ThrowModuleLoadException(GcRootGet((ls*)support), exception);
+ThrowModuleLoadException(GcRootGet((gcroot*)support), exception);
 }
 
 catch
@@ -3115,14 +3115,14 @@ if (countIncremented)
 {
 Cleanup(support, null);
 }
-ThrowModuleLoadException(GcRootGet((ls*)support), (Exception)null);
+ThrowModuleLoadException(GcRootGet((gcroot*)support), (Exception)null);
 }
 
 }
 
 [SecuritySafeCritical]
 [DebuggerStepThrough]
-internal static unsafe ls* GcRootCtor(ls* root)
+internal static unsafe gcroot* GcRootCtor(gcroot* root)
 
 {
 
@@ -3134,7 +3134,7 @@ return root;
 
 [SecurityCritical]
 [DebuggerStepThrough]
-internal static unsafe void GcRootDtor(ls* root)
+internal static unsafe void GcRootDtor(gcroot* root)
 
 {
 
@@ -3145,7 +3145,7 @@ handle.Free();
 
 [DebuggerStepThrough]
 [SecurityCritical]
-internal static unsafe ls* GcRootAssign(ls* root, string message)
+internal static unsafe gcroot* GcRootAssign(gcroot* root, string message)
 
 {
 
@@ -3156,7 +3156,7 @@ return root;
 }
 
 [SecuritySafeCritical]
-internal static unsafe string GcRootGet(ls* root)
+internal static unsafe string GcRootGet(gcroot* root)
 
 {
 
@@ -3183,7 +3183,7 @@ internal static unsafe void AtExitLockSet(object value)
 {
 
 atExitLockHandle = null;
-ayj(value);
+AtExitLockAllocHandle(value);
 }
 
 [SecuritySafeCritical]
@@ -3193,7 +3193,7 @@ internal static bool AtExitLockIsInitialized()
 
 {
 
-return ayk() != null;
+return AtExitLockObject() != null;
 }
 
 [SecurityCritical]
@@ -3219,7 +3219,7 @@ internal static void AtExitLockRemoveRef()
 atExitLockRefCount = atExitLockRefCount - 1;
 if (atExitLockRefCount == 0)
 {
-	ayl();
+	AtExitLockFreeHandle();
 }
 
 }
@@ -3230,7 +3230,7 @@ internal static void AtExitLockEnter()
 
 {
 
-Monitor.Enter(ayk());
+Monitor.Enter(AtExitLockObject());
 }
 
 [SecurityCritical]
@@ -3239,7 +3239,7 @@ internal static void AtExitLockExit()
 
 {
 
-Monitor.Exit(ayk());
+Monitor.Exit(AtExitLockObject());
 }
 
 [SecurityCritical]
@@ -3367,9 +3367,9 @@ int result = 0;
 if (AtExitLockAddRefChecked())
 {
 IntPtr memory = Marshal.AllocHGlobal(128);
-abz = (delegate*<void>*)EncodePointer(memory.ToPointer());
-aca = abz;
-aby = 32u;
+__onexitbegin_m = (delegate*<void>*)EncodePointer(memory.ToPointer());
+__onexitend_m = __onexitbegin_m;
+__exit_list_size = 32u;
 result = 1;
 }
 return result;

@@ -13,7 +13,7 @@ internal struct D3DPresentEngine { }
 internal struct Scheduler { }
 internal struct SchedulerCallback { }
 internal struct SamplePool { }
-internal struct lk { }
+internal struct SchedulerSampleQueue { }
 internal struct IEVRPresenterCallback { }
 internal struct IEVRPresenterRegisterCallback { }
 internal struct IEVRPresenterSettings { }
@@ -26,13 +26,8 @@ internal struct LorrazoClientTask
 	internal struct LorrazoClientTaskHandler { }
 }
 
-namespace d
-{
-	internal struct __l2
-	{
-		internal struct REMOTE_HEADER { }
-	}
-}
+// the header of each block that the remote-live client receives
+internal struct REMOTE_HEADER { }
 
 namespace NorroDex
 {
