@@ -36,9 +36,9 @@ public class CalreNoTests
 	{
 		using (var device = new TestDevice())
 		{
-			EventRecord record = await Client(device).GetEvnetInfo(1, 1032, 8);
+			EventRecord record = await Client(device).GetEventInfo(1, 1032, 8);
 			Assert.Equal("Part 2", record.Detail);
-			Assert.Null(await Client(device).GetEvnetInfo(1, 1032, 9));
+			Assert.Null(await Client(device).GetEventInfo(1, 1032, 9));
 		}
 	}
 

@@ -71,9 +71,9 @@ namespace CalreNo {
 
             using (var ms = new MemoryStream(Encoding.UTF8.GetBytes(response))) {
                 var serializer = new DataContractJsonSerializer(typeof(DeviceStatus));
-                DeviceStatus DeviceStat = (DeviceStatus)serializer.ReadObject(ms);
-                if (DeviceStat != null)
-                    tuner = DeviceStat.Tuner;
+                DeviceStatus deviceStatus = (DeviceStatus)serializer.ReadObject(ms);
+                if (deviceStatus != null)
+                    tuner = deviceStatus.Tuner;
             }
             return tuner;
         }
@@ -109,7 +109,7 @@ namespace CalreNo {
             return events;
         }
 
-        public async Task<EventRecord> GetEvnetInfo(int type,int service_id , int event_id)
+        public async Task<EventRecord> GetEventInfo(int type,int service_id , int event_id)
         {
             string response = await Get("http://" + IPAddress + ":" + PortNo + "/get_event_info?type=" + type + "&service_id="+service_id+"&event_id="+event_id );
             EventRecord events = null;

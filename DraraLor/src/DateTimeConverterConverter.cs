@@ -36,8 +36,7 @@ namespace DraraLor
             {
                 // Only the time of day is kept: "01:02:05" gives 3725 and any date part is
                 // dropped.
-                int nn = (int)tM.TimeOfDay.TotalSeconds;
-                return nn;
+                return (int)tM.TimeOfDay.TotalSeconds;
             }
             return 0;
         }

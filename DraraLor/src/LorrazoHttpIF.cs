@@ -72,8 +72,7 @@ namespace DraraLor
 
             // The record id goes in the "index" query parameter. Ints need no URL escaping.
             string response = await Get("http://" + IPAddress + ":" + PortNo + "/get_record_info?index=" + record_id );
-            string strJson = response;
-            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(strJson)))
+            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(response)))
             {
                 DataContractJsonSerializer dcjs = new DataContractJsonSerializer(typeof(RecordResult));
                 // Throws if the body is not JSON matching RecordResult's data contract.
@@ -88,9 +87,8 @@ namespace DraraLor
         public async Task<string> UpdateRecordInfo(int record_id, int last_pos)
         {
             // The raw response body is returned unparsed.
-            string response = await Get("http://" + IPAddress + ":" + PortNo + "/update_record_play?record_id=" + record_id +
+            return await Get("http://" + IPAddress + ":" + PortNo + "/update_record_play?record_id=" + record_id +
                                                                                     "&last_pos=" + last_pos);
-            return response;
         }
     }
 }

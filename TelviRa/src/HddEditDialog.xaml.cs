@@ -100,10 +100,10 @@ namespace TelviRa
             ALLOWMULTISELECT = 0x00000200,  // 複数ファイルを選択可
             PATHMUSTEXIST = 0x00000800,     // 実在する格納先パスのみ指定可
             FILEMUSTEXIST = 0x00001000,     // 実在するファイルのみ指定可
-            NewPROMPT = 0x00002000,         // ユーザーに対し、新規ファイル作成を促す
+            CREATEPROMPT = 0x00002000,         // ユーザーに対し、新規ファイル作成を促す
             SHAREAWARE = 0x00004000,        // 共有違反を許可する
             NOREADONLYRETURN = 0x00008000,  // 読み取り専用ファイルを返さない
-            NOTESTFILENew = 0x00010000,     // ファイル上書き防止のための書き込みテストを行わない
+            NOTESTFILECREATE = 0x00010000,     // ファイル上書き防止のための書き込みテストを行わない
             HIDEMRUPLACES = 0x00020000,     // MRU リストの格納先を表示しない
             HIDEPINNEDPLACES = 0x00040000,  // 常設フォルダ項目をナビゲーション ウィンドウに表示しない
             NODEREFERENCELINKS = 0x00100000,// ショートカットが指定された場合、参

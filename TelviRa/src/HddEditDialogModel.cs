@@ -74,7 +74,7 @@ namespace TelviRa
         // 選択中の自動削除
         AutoRemoveViewModel selectedAutoDelete = null;
         /// <summary>
-        /// Starts null. ShowHddlEditDialog assigns one of the AutoDeletes entries before the dialog
+        /// Starts null. ShowHddEditDialog assigns one of the AutoDeletes entries before the dialog
         /// is shown.
         /// </summary>
         public AutoRemoveViewModel SelectedAutoDelete

@@ -258,17 +258,17 @@ namespace TelviRa
         // 編集
         private void Edit_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowHddlEditDialog();
+            this.ShowHddEditDialog();
         }
 
         // ダブルクリック
         private void ListViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            this.ShowHddlEditDialog();
+            this.ShowHddEditDialog();
         }
 
         // 編集ダイアログを表示
-        private void ShowHddlEditDialog()
+        private void ShowHddEditDialog()
         {
             HddListDialogModel model = this.GetViewModel();
 

@@ -46,7 +46,7 @@ namespace TelviRa {
 		}
 
 		/// <summary>
-		///	POD処理 
+		///	POST処理 
 		/// </summary>
 		/// <param name="request">リクエスト</param>
 		/// <param name="post_data">リクエスト別のデータ</param>
@@ -264,9 +264,6 @@ namespace TelviRa {
 		/// キーワード追加
 		/// </summary>
 		public GenericResult AddKeyword(KeywordRecord keyword) {
-			//文字エンコーディングシステムの定義を生成
-			Encoding sjisEnc = Encoding.GetEncoding("UTF-8");
-
 			//POSTデータを作成
 			string postData =
 				"keyword=" + HttpUtility.UrlEncode(keyword.Keyword) + "&"

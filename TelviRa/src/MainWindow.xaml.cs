@@ -103,9 +103,9 @@ namespace TelviRa
             // connected monitor, so a removed display cannot leave the window off screen.
             if (settingParam.win_x != -1) {
 
-                foreach (var srceen in System.Windows.Forms.Screen.AllScreens) {
+                foreach (var screen in System.Windows.Forms.Screen.AllScreens) {
                     
-                    if (srceen.Bounds.Contains(settingParam.win_x, settingParam.win_y)) {
+                    if (screen.Bounds.Contains(settingParam.win_x, settingParam.win_y)) {
 
                         this.WindowStartupLocation = WindowStartupLocation.Manual;
                         this.Left = settingParam.win_x;
@@ -195,9 +195,7 @@ namespace TelviRa
         
         public MainWindowViewModel GetViewModel() {
 		
-            MainWindowViewModel mw = (MainWindowViewModel)this.LayoutRoot.DataContext;
-
-            return mw;
+            return (MainWindowViewModel)this.LayoutRoot.DataContext;
         }
 
         /// <summary>
@@ -235,8 +233,6 @@ namespace TelviRa
             // connected.
             showTimer.Start();
 
-            MainWindowViewModel mw = GetViewModel();
-            
 			// Asks the user to pick or find the device; both port numbers are passed through to
 			// the connect dialog.
 			ConnectDevice("", 12345, 17165);
@@ -605,7 +601,6 @@ namespace TelviRa
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-			MainWindowViewModel mw = GetViewModel();
 			System.Diagnostics.Process.Start("http://www.vendor-support.example/support/index.php");
         }
         
