@@ -2350,7 +2350,7 @@ internal static float fabsf(float _X)
 
 {
 
-return (float)Math.Abs((double)_X);
+return Math.Abs(_X);
 }
 
 internal static unsafe float MFOffsetToFloat(_MFOffset* offset)
@@ -2389,7 +2389,7 @@ internal static unsafe int OffsetToInt(_MFOffset* offset)
 
 {
 
-return (int)((uint)(*(ushort*)offset) * 1.52587890625e-05 + *(short*)((nint)offset + 2));
+return (int)(*(ushort*)offset * 1.52587890625e-05 + *(short*)((nint)offset + 2));
 }
 
 internal static unsafe void SchedulerSetCallback(Scheduler* scheduler, SchedulerCallback* pCB)
@@ -3115,7 +3115,7 @@ if (countIncremented)
 {
 Cleanup(support, null);
 }
-ThrowModuleLoadException(GcRootGet((gcroot*)support), (Exception)null);
+ThrowModuleLoadException(GcRootGet((gcroot*)support), null);
 }
 
 }
@@ -3171,7 +3171,7 @@ internal static unsafe ValueType AtExitLockHandle()
 {
 if (atExitLockHandle != null)
 {
-return (ValueType)GCHandle.FromIntPtr(new IntPtr(atExitLockHandle));
+return GCHandle.FromIntPtr(new IntPtr(atExitLockHandle));
 }
 return null;
 }
